@@ -1,0 +1,36 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using Text2GoLib;
+using TrayApp;
+
+namespace Startup {
+    static class Program {
+
+        /// エントリー ポイント
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [STAThread]
+        static void Main(string[] args) {
+            //アプリケーションの初期設定
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            MainForm form = null;
+            try {
+                form = new MainForm();
+            } catch (Exception e) {
+                // 何らかの初期化エラーの場合はすぐに終了する
+                if (!(e.InnerException is System.Runtime.Remoting.RemotingException)) EventLogUtilities.logException(EventLogSource.SV, e);
+            }
+
+            if (form != null) {
+                try {
+                    // メインループに入る
+                    Application.Run(form);
+                } catch (Exception e) {
+                    EventLogUtilities.logException(EventLogSource.SV, e);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,115 @@
+/*
+ * An import rule that rewrites the text most recently added to a document. Each dash that is
+ * followed, within a run of characters from a loaded set, by another dash becomes a pause. The
+ * text before the dash is kept, a comma is added unless that text counts as punctuated, and then a
+ * space. The run itself is dropped. The document is changed only if at least one replacement
+ * happens. The string overload returns its input unchanged.
+ */
+using System;
+using System.Text;
+using Text2GoLib;
+
+namespace Text2GoServerLib
+{
+    public class ReplaceDoubleDashWithPauseRule : ITextImportRule
+    {
+        public string Name
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get { return Strings.PayloadLoader.LoadDecryptedString(64408); }
+        }
+
+        public string Description
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get { return Strings.PayloadLoader.LoadDecryptedString(64496); }
+        }
+
+        public RuleStage Stage
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get { return RuleStage.RA; }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void process(Text2GoDoc doc)
+        {
+            string ls = doc.LastTextAdded;
+            int ins = ls.IndexOf('-');
+            string cs = Strings.PayloadLoader.LoadDecryptedString(64774);
+            // sb stays null until the first replacement, and that is the signal to leave the
+            // document untouched.
+            StringBuilder sb = null;
+
+            // A dash in the last position has nothing after it, so it ends the scan.
+            while (ins != -1 && ins < ls.Length - 1)
+            {
+                int ss = ins + 1;
+                char c = ls[ss];
+                bool bs = false;
+
+                // The loop walks the run of characters that belong to the loaded set. bs records
+                // whether another dash appears within that run.
+                while (cs.IndexOf(c) != -1)
+                {
+                    if (c == '-')
+                        bs = true;
+
+                    ss++;
+
+                    // Stops at the end of the string, so a run that reaches the end does not index
+                    // past it.
+                    if (ss == ls.Length)
+                        break;
+
+                    c = ls[ss];
+                }
+
+                if (bs)
+                {
+                    if (sb == null)
+                        sb = new StringBuilder();
+
+                    // s is the text before the dash in the current remainder. After the first
+                    // replacement, that remainder begins just after the previous run.
+                    string s = ls.Substring(0, ins);
+                    sb.Append(s);
+
+                    // If the loaded set contains the dash, "Wait--then" becomes "Wait, then":
+                    // "Wait" is not punctuated, so it gets a comma.
+                    if (!StringUtilities.isSentencePunctuated(s))
+                        sb.Append(',');
+
+                    sb.Append(' ');
+
+                    // If the run reaches the end of the string, nothing is left to append.
+                    if (ss == ls.Length)
+                    {
+                        ls = string.Empty;
+                        break;
+                    }
+
+                    // The remainder restarts just after the run, so the next search begins from
+                    // its start.
+                    ls = ls.Substring(ss);
+                    ins = ls.IndexOf('-');
+                }
+                else
+                    ins = ls.IndexOf('-', ins + 1);
+            }
+
+            if (sb != null)
+            {
+                sb.Append(ls);
+
+                // Replaces the last entry in the document's text list, which is where the rule
+                // expects LastTextAdded to come from.
+                doc.replaceText(doc.TextListCount - 1, sb.ToString());
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public string process(string text)
+        { return text; }
+    }
+}
