@@ -26,7 +26,7 @@ namespace Ionic.Utils.Zip
         {
             CreateCipher();
 
-            byte[] passphraseBytes = jc09DvfBvS9P3ib70p.vsjr1NHRElaxlX5lCk.w2x2MXyLS(PassPhrase);
+            byte[] passphraseBytes = ZipSupport.ZipHelper.StringToByteArray(PassPhrase);
             byte[] key = new byte[16];
             int len = key.Length;
             if (len > passphraseBytes.Length) len = passphraseBytes.Length;
