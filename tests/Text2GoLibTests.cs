@@ -7,6 +7,10 @@ using Text2GoLib;
 using Text2GoLib.Models;
 using Xunit;
 
+// The tests share the process's registry, settings, clipboard monitor and remoting channels: they
+// run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public class Text2GoLibTests

@@ -9,22 +9,15 @@ namespace Text2GoLib
     {
         None,
         Idle,
-        IDLE,
         Connecting,
-        Ready,
         Disabled,
         ExportDisabled,
         RegistrationInvalid,
         ConvertingText,
         ConvertingAudio,
-        Converting,
         ExtractingEBook,
         DownloadingRes,
-        PreparingRes,
-        iTunesImporting,
-        DownloadingPronUpdatesSlow,
-        DownloadingPronUpdatesQuick,
-        DownloadingVoices
+        PreparingRes
     }
 
     public enum TrialVoiceManufacturer

@@ -11,6 +11,7 @@ namespace Text2GoLib
     {
         public const String HomePage = "http://www.vendor.example";
         public const String BuyNowPage = "http://www.vendor.example/Purchasing/tabid/63/Default.aspx";
+        public const String PIPELINE_PURCHASE_TEXT2GO = BuyNowPage;
         public const String BuyNowPageWithDiscount = "http://www.vendor.example/Purchasing/tabid/63/Default.aspx?c17=XtPv5";
         public const String VoicesPage = "http://www.vendor.example/Purchasing/tabid/63/Default.aspx";
         public const String FeaturesPage = "http://www.vendor.example/Features/tabid/54/Default.aspx";

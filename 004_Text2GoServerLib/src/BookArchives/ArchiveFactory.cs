@@ -67,10 +67,10 @@ namespace BookArchives
             List<string> files = new List<string>();
             // Only the extraction directory itself is searched at first. Subdirectories one level
             // down are searched only when it holds no matching files.
-            string[] filesInDirectory = FileUtilities.getFilesInDirectory(loader.ExtractDirectory(), Strings.PayloadLoader.LoadDecryptedString(70482));
+            string[] filesInDirectory = FileUtilities.getFilesInDirectory(loader.ExtractDirectory, Strings.PayloadLoader.LoadDecryptedString(70482));
             if (filesInDirectory.Length == 0)
             {
-                string[] directoriesInDirectory = FileUtilities.GetDirectoriesInDirectory(loader.ExtractDirectory(), Strings.PayloadLoader.LoadDecryptedString(70492));
+                string[] directoriesInDirectory = FileUtilities.GetDirectoriesInDirectory(loader.ExtractDirectory, Strings.PayloadLoader.LoadDecryptedString(70492));
                 foreach (string directory in directoriesInDirectory)
                 {
                     string[] filesInSubdirectory = FileUtilities.getFilesInDirectory(directory, Strings.PayloadLoader.LoadDecryptedString(70498));

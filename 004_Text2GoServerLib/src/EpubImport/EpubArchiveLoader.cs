@@ -163,7 +163,7 @@ namespace EpubImport
 
                     if (parser != null)
                         listToRet.Add(new KeyValuePair<ManifestItem, List<Text2GoDocChapter>>(item,
-                            parser.ExtractParagraphs(true, false)));
+                            parser.GetChapters(true, false)));
                 }
                 catch (ChapterParseException ex)
                 {
@@ -432,6 +432,11 @@ namespace EpubImport
             string container = GetExtractedFilePathForExtension("container.xml");
             if (string.IsNullOrEmpty(container))
                 throw new ProcessingException(string.Format("Could not find the 'container.xml'. The file {0} might be a damaged epub file.", filePath));
+
+            // container.xml names the package (OPF) file that holds the metadata, manifest, spine and guide
+            using (XmlReader reader = XmlReaderFactory.CreateForLocalFile(container))
+                if (reader.ReadToFollowing("rootfile") && reader.MoveToAttribute("full-path"))
+                    container = Path.Combine(_extractionFolder, reader.Value);
 
             _ebookBasePath = Path.GetDirectoryName(container);
 

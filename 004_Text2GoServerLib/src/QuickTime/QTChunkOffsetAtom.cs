@@ -16,7 +16,7 @@ namespace QuickTime
 	{
 		public const string Id = "stco";
 
-		public QTChunkOffsetAtomType() : base("QuickTime Chunk Offset", false)
+		public QTChunkOffsetAtomType() : base(Id, false)
 		{  }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override QTAtom Create(QTAtomHdr header, QTAtom parent)
@@ -29,7 +29,7 @@ namespace QuickTime
 	{
 		public const string Id = "co64";
 
-		public QTChunkOffset64AtomType() : base("64 QuickTime Chunk Offset", false)
+		public QTChunkOffset64AtomType() : base(Id, false)
 		{  }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override QTAtom Create(QTAtomHdr header, QTAtom parent)

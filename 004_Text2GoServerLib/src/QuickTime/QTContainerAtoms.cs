@@ -76,9 +76,9 @@ namespace QuickTime
         public long InsertChunk(long timeInMSecs, uint length)
         {
             FindChildByType("mdia");
-            QTTimeToSampleAtom stts = FindChildByType("stbl/stts") as QTTimeToSampleAtom;
-            QTSampleToChunkAtom stsc = FindChildByType("stbl/stsc") as QTSampleToChunkAtom;
-            QTChunkOffsetAtom stco = FindChildByTypes("stbl", "stco") as QTChunkOffsetAtom;
+            QTTimeToSampleAtom stts = FindChildByType("stts") as QTTimeToSampleAtom;
+            QTSampleToChunkAtom stsc = FindChildByType("stsc") as QTSampleToChunkAtom;
+            QTChunkOffsetAtom stco = FindChildByTypes("stco", "co64") as QTChunkOffsetAtom;
 
             if (TimeScale == 0 || stts == null || stsc == null || stco == null)
                 return -1;
@@ -138,9 +138,9 @@ namespace QuickTime
             // get the position in the file where this chunk is located
             List<long> offsetTable = stco.OffsetTable;
 
-            // The last offset entry is never used as an insertion point. Later chunk offsets are
-            // shifted by the inserted length before the position is returned.
-            if (sampleChunk < offsetTable.Count - 1)
+            // Later chunk offsets are shifted by the inserted length before the position is
+            // returned.
+            if (sampleChunk < offsetTable.Count)
             {
                 long offset = offsetTable[sampleChunk];
 

@@ -15,7 +15,7 @@ namespace QuickTime
 	{
 		public const string Id = "ftyp";
 
-		public QTFileTypeAtomType() : base("QuickTime File Type Atom", false)
+		public QTFileTypeAtomType() : base(Id, false)
 		{  }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override QTAtom Create(QTAtomHdr header, QTAtom parent)
@@ -103,13 +103,13 @@ namespace QuickTime
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override long CalculateNewLength()
 		{
-			// Fixed at 32 bytes: 16 bytes of header, major brand and minor version, plus room for
-			// four 4-byte compatible brands as SetTypeToAudioBook writes them.
+			// 16 bytes of header, major brand and minor version, plus 4 per compatible brand; 32
+			// for the four that SetTypeToAudioBook writes.
 			return 4 + // length
 				   4 + // type
 				   4 + // major brand
 				   4 + // minor
-				   16; // compatible brands
+				   4 * compatible.Count; // compatible brands
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace QuickTime
 		}
 
 		/// <summary>
-		/// Adds length to every stco or co32 entry at or after offset in every track. A negative
+		/// Adds length to every stco or co64 entry at or after offset in every track. A negative
 		/// length moves the offsets earlier.
 		/// </summary>
 		public void UpdateChunkOffsets(long offset, long length)
@@ -57,7 +57,7 @@ namespace QuickTime
 			List<QTAtom> traks = FindChildrenByType("trak");
 			foreach (QTAtom trak in traks)
 			{
-				List<QTAtom> chunkOffsets = trak.FindChildrenByTypes("stco", "co32");
+				List<QTAtom> chunkOffsets = trak.FindChildrenByTypes("stco", "co64");
 				foreach (QTChunkOffsetAtom chunkOffset in chunkOffsets)
 				{
 					for (int i = 0; i < chunkOffset.OffsetTable.Count; i++)

@@ -57,7 +57,7 @@ namespace QuickTime
             }
 
             QTChunkOffsetAtom chunkOffsetAtom;
-            chunkOffsetAtom = FindChildByTypes(QTSampleOffsetAtomType.Id32, QTSampleOffsetAtomType.Id64)
+            chunkOffsetAtom = FindChildByTypes(QTChunkOffsetAtomType.Id, QTChunkOffset64AtomType.Id)
                 as QTChunkOffsetAtom;
             QTSampleSizeAtom sampleSizeAtom;
             sampleSizeAtom = FindChildByType(QTSampleSizeAtomType.Id) as QTSampleSizeAtom;

@@ -304,11 +304,11 @@ namespace QuickTime
             // AssociateTracks, the audio track are enabled.
             trackHeader.FlagsAndVersion = (uint)TRACK_HEADER_FLAGS.TRACK_IN_MOVIE
                 | (uint)TRACK_HEADER_FLAGS.TRACK_IN_PREVIEW | (uint)TRACK_HEADER_FLAGS.TRACK_IN_POSTER;
-            trackHeader.Duration = duration;
+            trackHeader.Duration = (firstTrack.FindChildByType("tkhd") as QTTrackHeaderAtom).Duration;
             textTrack.AddChild(trackHeader);
             QTAtom editAtom = MakeAtom("edts");
             QTEditListAtom editListAtom = MakeAtom("elst") as QTEditListAtom;
-            editListAtom.AddEditList(new QTEditList(duration, 0, 0x10000));
+            editListAtom.AddEditList(new QTEditList(trackHeader.Duration, 0, 0x10000));
             editAtom.AddChild(editListAtom);
             textTrack.AddChild(editAtom);
 
@@ -328,11 +328,11 @@ namespace QuickTime
             textHandlerReferenceAtom.ComponentName = "Tunes Text Media Handler";
             textMediaAtom.AddChild(textHandlerReferenceAtom);
 
-            // The media info nests gmhd and text atoms inside gmin, then adds a data handler and a
+            // The media info nests gmin and text atoms inside gmhd, then adds a data handler and a
             // dinf holding a single alis reference.
             QTAtom textMediaInfoAtom = MakeAtom("minf");
-            QTAtom textBaseMediaInfoAtom = MakeAtom("gmin");
-            QTBaseMediaInfoAtom baseMediaInfoAtom = MakeAtom("gmhd") as QTBaseMediaInfoAtom;
+            QTAtom textBaseMediaInfoAtom = MakeAtom("gmhd");
+            QTBaseMediaInfoAtom baseMediaInfoAtom = MakeAtom("gmin") as QTBaseMediaInfoAtom;
             textBaseMediaInfoAtom.AddChild(baseMediaInfoAtom);
             QTTextMediaInfoAtom textMediaInfo = MakeAtom("text") as QTTextMediaInfoAtom;
             textBaseMediaInfoAtom.AddChild(textMediaInfo);
@@ -456,7 +456,7 @@ namespace QuickTime
             trackHeader.FlagsAndVersion = (uint)TRACK_HEADER_FLAGS.TRACK_ENABLED
                 | (uint)TRACK_HEADER_FLAGS.TRACK_IN_MOVIE | (uint)TRACK_HEADER_FLAGS.TRACK_IN_PREVIEW
                 | (uint)TRACK_HEADER_FLAGS.TRACK_IN_POSTER;
-            trackHeader.Duration = duration;
+            trackHeader.Duration = (firstTrack.FindChildByType("tkhd") as QTTrackHeaderAtom).Duration;
             // Track width and height are stored as 16.16 fixed point, hence the shift: 600 pixels
             // becomes 0x02580000.
             trackHeader.TrackWidth = (uint)(chapterForImage.CoverImage.Width << 16);
@@ -465,7 +465,7 @@ namespace QuickTime
             imageTrack.AddChild(trackHeader);
             QTAtom editAtom = MakeAtom("edts");
             QTEditListAtom editListAtom = MakeAtom("elst") as QTEditListAtom;
-            editListAtom.AddEditList(new QTEditList(duration, 0, 0x10000));
+            editListAtom.AddEditList(new QTEditList(trackHeader.Duration, 0, 0x10000));
             editAtom.AddChild(editListAtom);
             imageTrack.AddChild(editAtom);
 
@@ -556,7 +556,7 @@ namespace QuickTime
             QTTrackAtom trackAtom = FindFirstAudioTrack();
             if (trackAtom != null)
             {
-                QTAtom stblAtom = trackAtom.FindChildByTypes("minf", "stbl");
+                QTAtom stblAtom = trackAtom.FindChildByTypes(QTChunkOffsetAtomType.Id, QTChunkOffset64AtomType.Id);
                 if (stblAtom != null)
                     return stblAtom.Header.AtomType.Create() as QTChunkOffsetAtom;
             }

@@ -391,7 +391,7 @@ namespace Text2GoServerLib
 						failWebPageRender();
 
 						// The returned path is what getImageForWebPage later hands out.
-						info.outputImagePath = ImageGrabber.scaleAndSaveImage(bitmap, info.outputPath, info.artworkCanvasSize, info.documentId);
+						info.outputImagePath = ImageGrabber.scaleAndSaveImage(bitmap, info.artworkCanvasSize.Width, info.artworkCanvasSize.Height, info.documentId);
 
 						// Queued instead of raised here, so the event fires from executeChanges
 						// after the informWindowChanges call below.

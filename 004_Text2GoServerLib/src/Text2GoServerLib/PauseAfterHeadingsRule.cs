@@ -14,7 +14,7 @@ namespace Text2GoServerLib {
     public class PauseAfterHeadingsRule : ITextImportRule {
         public string Name { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return Strings.PayloadLoader.LoadDecryptedString(30768); } }
         public string Description { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return Strings.PayloadLoader.LoadDecryptedString(30840); } }
-        public RuleStage Stage { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return RuleStage.Preprocess; } }
+        public RuleStage Stage { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return RuleStage.PLAIN_TEXT_CONVERSION; } }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public void process(Text2GoDoc doc) {
             bool bModified = false;
             String announcedText = doc.LastTextAdded;

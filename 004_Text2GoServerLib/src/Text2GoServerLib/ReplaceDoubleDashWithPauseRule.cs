@@ -28,7 +28,7 @@ namespace Text2GoServerLib
         public RuleStage Stage
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get { return RuleStage.RA; }
+            get { return RuleStage.PLAIN_TEXT_CONVERSION; }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

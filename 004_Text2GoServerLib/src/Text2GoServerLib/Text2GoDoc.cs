@@ -427,7 +427,7 @@ namespace Text2GoServerLib
                 {
                     // attach targetPlayList
                     if(docHeader.TargetPlayList == null && !string.IsNullOrEmpty(docHeader.PlayList))
-                        docHeader.TargetPlayList = new PlayList(docHeader.PlayList, PlayListType.iTunes);
+                        docHeader.TargetPlayList = new PlayList(docHeader.PlayList, PlayListType.iTunesPlayList);
 
                     // The whole header object is replaced, so header values set in memory before
                     // the load are discarded. Setting the flag makes the following deserializeData
@@ -822,10 +822,11 @@ namespace Text2GoServerLib
         {
             // The _Id suffix is always kept whole, and the title is cut to make room for it. For
             // example, Id 42 gives _42, so with maxLength 120 at most 117 title characters remain,
-            // for at most 120 characters in total.
+            // for at most 120 characters in total. A period in the title becomes an underscore,
+            // because the header, data and audio paths replace everything after the last period.
             string midFix = string.Format("_{0}", Id);
 
-            string title = Text2GoLib.FileUtilities.RemoveIllegalCharsFromFilename(Title);
+            string title = Text2GoLib.FileUtilities.RemoveIllegalCharsFromFilename(Title).Replace('.', '_');
 
             return title.Substring(0, Math.Min(title.Length, maxLength - midFix.Length)) + midFix;
         }
@@ -884,9 +885,10 @@ namespace Text2GoServerLib
 
         /// <summary>
         /// The default path until another is assigned. Because it is not empty, rename treats the
-        /// document as one that already exists on disk.
+        /// document as one that already exists on disk. It lies in the app data folder, where
+        /// the server looks for the current document again at its next start.
         /// </summary>
-        private string m_DocumentPathname = FileUtilities.UserAppDataPath + "tmp";
+        private string m_DocumentPathname = Path.Combine(FileUtilities.UserAppDataPath, "tmp");
         private Text2GoDocHeader m_DocumentHeader = new Text2GoDocHeader();
         private Text2GoDocData m_DocumentData = new Text2GoDocData();
         /// <summary>

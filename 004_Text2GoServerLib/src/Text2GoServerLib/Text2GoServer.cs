@@ -22,6 +22,7 @@ using Licensing;
 using TrackExport;
 using TrackExportAggregation;
 using BookArchives;
+using Text2GoServerLib.Properties;
 
 namespace Text2GoServerLib 
 {
@@ -473,12 +474,12 @@ namespace Text2GoServerLib
                     status.State = Text2GoState.ExportDisabled;
                     status.DetailedDescription = Resources.TEXT_TO_SPEECH_IS_DISABLED_PLEASE_OPEN_THE_SETTINGS_DIALOG_TO_ENABLE_IT;
                 }
-                else if (iTunesState == TrackExporterState.Available)
+                else if (iTunesState == TrackExporterState.Ready)
                 {
                     status.DetailedDescription = Resources.READY_TO_CONVERT_TEXT_TO_AUDIO_FOR_USE_IN_ITUNES;
                 }
-                else if (iTunesState == TrackExporterState.Initializing ||
-                    iTunesState == TrackExporterState.Unavailable)
+                else if (iTunesState == TrackExporterState.Loading ||
+                    iTunesState == TrackExporterState.NotAvailable)
                 {
                     status.DetailedDescription = Resources.PLEASE_WAIT_WHILE_SCANNING_FOR_ONLINE_DEVICES_THIS_MAY_TAKE_A_FEW_SECONDS;
                 }

@@ -19,6 +19,22 @@ namespace Text2GoServerLib
     /// </summary>
     public sealed class Text2GoSettings : System.Configuration.ApplicationSettingsBase
     {
+        /// <summary>
+        /// The sound effect played when a licence key is accepted: a name in the sound effects
+        /// folder, like SuccessSoundFilename.
+        /// </summary>
+        public const string NEW_LICENSE_KEY_SOUND_FILE_PATH = "ding_dong";
+
+        /// <summary>
+        /// Mono's settings provider saves a setting that was never set as an empty value; setting
+        /// each one to its own value first keeps its default in the saved file.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+                this[property.Name] = this[property.Name];
+            base.Save();
+        }
 
         /// <summary>
         /// This setting has no DefaultSettingValue, so its stored value starts out null; the getter
@@ -426,7 +442,7 @@ namespace Text2GoServerLib
         /// PronUpdateFrequency breaks both the default and previously stored values.
         /// </summary>
         [UserScopedSetting()]
-        [DefaultSettingValue("Daily")]
+        [DefaultSettingValue("once_a_day")]
         public Text2GoLib.PronUpdateFrequency CheckForPronUpdates
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -82,9 +82,9 @@ public class Text2Speech : TextConverter
         TimeSpan elapsed = DateTime.Now - CurrentSentenceStartTime;
 
         switch (direction) {
-            case SkipDirection.NEXT_SENT:  Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78010), 1);  break;
+            case SkipDirection.NextSentence:  Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78010), 1);  break;
             
-            case SkipDirection.NEXT_PARA:
+            case SkipDirection.NextParagraph:
                 int skip1 = StringUtilities.FindNextParagraph(currentText, CurrentSentenceStartPos);
                 
                 if (skip1 > 0) {
@@ -92,9 +92,9 @@ public class Text2Speech : TextConverter
                 }
                 break;
             
-            case SkipDirection.PREV_SENT:  Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78050), elapsed.TotalSeconds > 2 ? 0 : -1);  break;
+            case SkipDirection.PrevSentence:  Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78050), elapsed.TotalSeconds > 2 ? 0 : -1);  break;
             
-            case SkipDirection.PREV_PARA:
+            case SkipDirection.PrevParagraph:
                 int skip3 = StringUtilities.FindPreviousParagraph(currentText, CurrentSentenceStartPos, elapsed.TotalSeconds > 2 ? 1 : 2);
                 
                 Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78070), skip3);

@@ -73,7 +73,7 @@ namespace Text2GoServerLib
             // the result is R2(R1(text)). If no rule is in this stage, the input comes back
             // unchanged.
             foreach (ITextImportRule rule in _Rules)
-                if (rule.Stage==RuleStage.PreConvert)
+                if (rule.Stage==RuleStage.PLAIN_TEXT_CONVERSION)
                     text = rule.process(text);
             return text;
         }

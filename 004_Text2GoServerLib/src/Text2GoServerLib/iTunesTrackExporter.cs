@@ -146,7 +146,7 @@ namespace Text2GoServerLib
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return PlayListType.iTunes;
+                return PlayListType.iTunesPlayList;
             }
         }
 
@@ -230,13 +230,13 @@ namespace Text2GoServerLib
                     List<iTunesLib.IITUserPlaylist> playlists = getUserCreatedAndSmartPlayListsInUserFolder();
                     foreach (IITUserPlaylist playlist in playlists)
                     {
-                        playListNames.Add(new PlayList(playlist.Name, PlayListType.iTunes));
+                        playListNames.Add(new PlayList(playlist.Name, PlayListType.iTunesPlayList));
                     }
                     // The configured default playlist is added when not already listed, by
                     // PlayList equality, so it is offered even before iTunes holds one of that
                     // name.
                     PlayList defaultPlayList = new PlayList(AppConfig.SettingsProvider.GetInstance().GetSettings().DefaultPlayListName,
-                        PlayListType.iTunes);
+                        PlayListType.iTunesPlayList);
                     if (!playListNames.Contains(defaultPlayList))
                         playListNames.Add(defaultPlayList);
                     // Sorting before the two command entries keeps Create first and Save last;
@@ -244,7 +244,7 @@ namespace Text2GoServerLib
                     // gives Create, A, B, News, Save.
                     playListNames.Sort();
                     playListNames.Insert(0, new PlayList("PLAYLIST:Create",
-                        PlayListType.iTunes));
+                        PlayListType.iTunesPlayList | PlayListType.New));
                     // The Save entry alone carries the ASXViaiTunes type instead of iTunes.
                     playListNames.Add(new PlayList("PLAYLIST:Save",
                         PlayListType.ASXViaiTunes));
@@ -364,7 +364,7 @@ namespace Text2GoServerLib
             if (playlist == null)
                 playlist = createUserPlaylist(newPlayList.Name);
             if (playlist != null)
-                return new PlayList(playlist.Name, PlayListType.iTunes);
+                return new PlayList(playlist.Name, PlayListType.iTunesPlayList);
             else
                 return null; 
         }

@@ -4,6 +4,7 @@
  */
 using System.Collections.Generic;
 using System.IO;
+using DocumentParser;
 using Text2GoServerLib;
 
 namespace TextDocuments

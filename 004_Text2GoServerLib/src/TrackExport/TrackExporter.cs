@@ -150,7 +150,7 @@ namespace TrackExport
 				// Sorting happens before the two action entries are added, so Create New Playlist
 				// stays first and Delete Selected Playlist stays last.
 				pList.Sort();
-				pList.Insert(0, new PlayList("Create New Playlist", PlayListType.StandardPlayList));
+				pList.Insert(0, new PlayList("Create New Playlist", PlayListType.StandardPlayList | PlayListType.New));
 				pList.Add(new PlayList("Delete Selected Playlist", PlayListType.TargetActionPlayList));
 				return pList;
 			}
@@ -257,7 +257,7 @@ namespace TrackExport
 			string playListFolder = getPlayListFolder( currentDoc.TargetPlayList.Name );
 			// The document is pointed at the destination and saved before any file moves, so
 			// CompleteImport can find the placed files under this name on cancel.
-			currentDoc.AudioMp3Filename = Path.Combine( playListFolder, Path.GetFileName(mp3FileLocation) );
+			currentDoc.AudioMp3Filename = Path.Combine( playListFolder, Path.ChangeExtension(Path.GetFileName(mp3FileLocation), ".mp3") );
 			currentDoc.serializeHeader();
 
 			// Holds a single entry when the encoder left one file, or else every part in sorted
@@ -266,7 +266,7 @@ namespace TrackExport
 
 			int idx = 0;
 			foreach (string src in parts) {
-				string dst = Path.Combine( playListFolder, Path.GetFileName(src) );
+				string dst = Path.Combine( playListFolder, Path.ChangeExtension(Path.GetFileName(src), ".mp3") );
 				// Copies and then deletes the source; the part index passed to updateTags picks
 				// the chapter title and artwork.
 				FileUtilities.copyFile( src, dst );
@@ -287,11 +287,12 @@ namespace TrackExport
 			if (File.Exists( actual )) {
 				filenames.Add( actual );
 			} else {
-				// e.g. for out/book.mp3, the folder out is searched for book_part_*.mp3; no match
-				// gives an empty list, so nothing is moved or tagged.
+				// e.g. for out/book.mp3, the folder out is searched for the parts book_ 1.mp3,
+				// book_ 2.mp3, ... that the converter wrote; no match gives an empty list, so
+				// nothing is moved or tagged.
 				string[] parts = Directory.GetFiles(
 					Path.GetDirectoryName(actual),
-					Path.GetFileNameWithoutExtension(actual) + "_part_*" + Path.GetExtension(actual),
+					Path.GetFileNameWithoutExtension(actual) + "_*" + Path.GetExtension(actual),
 					SearchOption.TopDirectoryOnly
 				);
 

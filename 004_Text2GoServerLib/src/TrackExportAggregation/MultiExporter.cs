@@ -139,7 +139,7 @@ namespace TrackExportAggregation
         {
             get
             {
-                // For each exporter that has playlists, a "--------" Menu entry is added before
+                // For each exporter that has playlists, a "--------" separator entry is added before
                 // its group unless the list is still empty. For example, exporters with 2, 0 and 3
                 // playlists give 2 + separator + 3 = 6 entries.
                 List<PlayList> allPlaylists = new List<PlayList>();
@@ -150,7 +150,7 @@ namespace TrackExportAggregation
                     if (exporterPlaylists.Count > 0)
                     {
                         if (allPlaylists.Count > 0)
-                            allPlaylists.Add(new PlayList("--------", PlayListType.Menu));
+                            allPlaylists.Add(new PlayList("--------", PlayListType.Text2GoSeparator));
                         allPlaylists.AddRange(exporterPlaylists);
                     }
                 }

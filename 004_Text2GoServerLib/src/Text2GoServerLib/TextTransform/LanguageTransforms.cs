@@ -30,8 +30,8 @@ namespace Text2GoServerLib.TextTransform
 		{
 			m_languageId = languageId;
 			m_dictionariesPath = dictionariesPath;
-			// Only the exact id "en-US" uses the base folder itself; any other language gets a
-			// subfolder named by its id, e.g. "fr-FR" gives dictionariesPath\fr-FR.
+			// Only English, the neutral id "en" the server passes, uses the base folder itself; any
+			// other language gets a subfolder named by its id, e.g. "fr" gives dictionariesPath\fr.
 			if (!IsEnglish) {
 				m_dictionariesPath = Path.Combine(m_dictionariesPath, m_languageId);
 			}
@@ -238,7 +238,7 @@ namespace Text2GoServerLib.TextTransform
 		public bool IsEnglish
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get { return m_languageId == "en-US"; }
+			get { return m_languageId == "en"; }
 		}
 
 		public string LanguageName

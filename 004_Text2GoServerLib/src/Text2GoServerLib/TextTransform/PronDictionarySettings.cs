@@ -22,6 +22,8 @@ namespace Text2GoServerLib.TextTransform
 {
     public class PronDictionarySettings : MarshalByRefObject
     {
+        public const string FileName = "PronDictionarySettings.xml";
+
         #region Private Member Variables
         /// <summary>
         /// Created once and never replaced. The setter copies new entries into this same list, but

@@ -262,10 +262,10 @@ namespace Text2GoServerLib.TextTransform.Sharing {
 			DateTime lastPronUpdate = _languageTransforms.PronDictionarySettings.LastUpdate;
 			TimeSpan waitTimeSpan;
 			switch( _settingsUpdater.CheckForPronUpdates ){
-				case PronUpdateFrequency.twice_a_day: waitTimeSpan = new TimeSpan( 24, 0, 0 ); break;
-				case PronUpdateFrequency.once_a_day:  waitTimeSpan = new TimeSpan( 48, 0, 0 ); break;
+				case PronUpdateFrequency.twice_a_day: waitTimeSpan = new TimeSpan( 12, 0, 0 ); break;
+				case PronUpdateFrequency.once_a_day:  waitTimeSpan = new TimeSpan( 24, 0, 0 ); break;
 				case PronUpdateFrequency.once_a_week: waitTimeSpan = new TimeSpan( 7, 0, 0,0 ); break;
-				case PronUpdateFrequency.twice_a_week: waitTimeSpan = new TimeSpan( 14, 0, 0,0 ); break;
+				case PronUpdateFrequency.twice_a_week: waitTimeSpan = new TimeSpan( 3, 12, 0,0 ); break;
 				case PronUpdateFrequency.monthly:     waitTimeSpan = new TimeSpan( 30, 0, 0,0 ); break;
 				default:                            waitTimeSpan = new TimeSpan( 24, 0, 0 ); break;
 			}
