@@ -1,8 +1,8 @@
 /*
  * Watches the local server's clipboard-change event and hands each newly copied, non-empty text to
- * a subclass; AutoAddTextFromClipboard passes it to the server's addText. Setting IsActive
- * subscribes or unsubscribes the handler, and a repeated event carrying the same text as the last
- * accepted copy is dropped. Disposing deactivates the monitor and releases the server reference.
+ * a subclass; AutoAddTextFromClipboard passes it to the server's addText, AutoSpeakTextFromClipboard
+ * to its speakText. Setting IsActive subscribes or unsubscribes the handler, and a repeated event
+ * carrying the same text as the last accepted copy is dropped. Disposing deactivates the monitor and releases the server reference.
  */
 using System;
 using System.Windows.Forms;
@@ -133,6 +133,22 @@ namespace QuadaRen
         protected override void ProcessNewText(string text)
         {
             mLocalServer.addText(text, string.Empty, string.Empty, true);
+        }
+    }
+
+    /// <summary>
+    /// Speaks each newly copied text at once instead of queueing it.
+    /// </summary>
+    public class AutoSpeakTextFromClipboard : AutoClipboardMonitor
+    {
+        public AutoSpeakTextFromClipboard(Text2GoLocalServer localServer) :
+            base(localServer)
+        {
+        }
+
+        protected override void ProcessNewText(string text)
+        {
+            mLocalServer.speakText(text, string.Empty);
         }
     }
 }

@@ -18,6 +18,7 @@ using Text2GoLib;
 using Text2GoLib.Models;
 using Text2GoServerLib;
 using Text2GoServerLib.TextTransform;
+using SR = QuadaRen.Properties.Resources;
 
 
 namespace QuadaRen
@@ -25,7 +26,7 @@ namespace QuadaRen
     /// <summary>
     /// Provides a UI for checking and correcting a document's pronunciation data 
     /// </summary>
-    public class CheckPronunciationDlg : Form
+    public partial class CheckPronunciationDlg : Form
     {
     #region Private Members
 
@@ -484,12 +485,12 @@ namespace QuadaRen
                 _grid.Selection.Border = border ;
 
                 // A single virtual cell describes every row of the original-word column:
-                // highlighter models, a context menu controller over _lm, a custom view, and a
-                // string text box editor for in-place editing.
+                // status, tool tip and word models, a context menu controller over _lm, a custom
+                // view, and a string text box editor for in-place editing.
                 var leftCell = new SourceGrid.Cells.Virtual.CellVirtual () ;
-                leftCell.Model.AddModel ( new TemporaryFilterHighlighter () ) ;
-                leftCell.Model.AddModel ( new SelectedTextHighlighter () ) ;
-                leftCell.Model.AddModel ( new LabelHighlighter () ) ;
+                leftCell.Model.AddModel ( new GridVirtualStatusModel () ) ;
+                leftCell.Model.AddModel ( new GridVirtualToolTipTextModel () ) ;
+                leftCell.Model.AddModel ( new OriginalWordModel () ) ;
                 leftCell.AddController ( new OriginalWordMenu(this,_lm) ) ;
                 leftCell.View = new OriginalWordView () ;
                 leftCell.Editor = new SourceGrid.Cells.Editors.TextBox ( typeof (string) ) ;
@@ -504,12 +505,12 @@ namespace QuadaRen
 
                 // Column 0 shows the original word, column 1 the correction; the width split below
                 // assumes exactly these two columns.
-                _grid.GetPronColumns ().Add ( new PronunciationColumn( new NamedColumnHeader(SR.TT.OriginalWordColumn), leftCell) ) ;
-                _grid.GetPronColumns ().Add ( new CorrectionColumn () ) ;
+                _grid.PropGridColumns.Add ( new PronPropGridColumn( new NamedColumnHeader(SR.TT.OriginalWordColumn), leftCell) ) ;
+                _grid.PropGridColumns.Add ( new FullCheckPropGridColumn () ) ;
 
 
             //  Load up the data into the grid
-                _grid.ListModel = _fm ;
+                _grid.TheArray = _fm ;
 
                 // Splits the width left beside the vertical scrollbar evenly. At the designer
                 // width of 369 and a 17-pixel scrollbar, (369 - 17 - 4) / 2 gives each column 174

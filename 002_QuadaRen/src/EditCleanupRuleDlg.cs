@@ -29,8 +29,8 @@ namespace QuadaRen
             InitializeComponent();
         }
 
-        public EditCleanupRuleDlg(DalvaNoLocalServer localServer, System.Drawing.Bitmap imageForCaption,
-                                    DalvaNoServerLib.TextTransform.TextCleanupRule rule)
+        public EditCleanupRuleDlg(Text2GoLocalServer localServer, System.Drawing.Bitmap imageForCaption,
+                                    Text2GoServerLib.TextTransform.TextCleanupRule rule)
         {
             InitializeComponent();
             FormUtilities.FitToScreen(this);
@@ -137,16 +137,16 @@ namespace QuadaRen
         {
             cbxBucketFolder.Items.Clear();
 
-            System.Collections.Generic.List<DalvaNoServerLib.TextTransform.TextTransformCollection>
+            System.Collections.Generic.List<Text2GoServerLib.TextTransform.TextTransformCollection>
                         transCollections = m_transforms.TextCleanupRuleLibraries.TransformCollections;
 
-            foreach (DalvaNoServerLib.TextTransform.TextTransformCollection tfmCollection in transCollections)
+            foreach (Text2GoServerLib.TextTransform.TextTransformCollection tfmCollection in transCollections)
             {
                 // Casting to object forces a reference comparison, so only the very collection
                 // that holds the rule matches, whatever equality the type defines.
                 if ((object)m_ctfm.ParentCollection == (object)tfmCollection
                     || tfmCollection.CanAddTo
-                    || DalvaNoServerLib.TextTransform.TextTransform.CanEditSystemTransforms)
+                    || Text2GoServerLib.TextTransform.TextTransform.CanEditSystemTransforms)
                     cbxBucketFolder.Items.Add(tfmCollection);
             }
 
@@ -268,22 +268,22 @@ namespace QuadaRen
             {
                 if (m_SpeakingReplaceResult) // turn on Sample Speaking
                 {
-                    btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_STOP();
+                    btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_STOP;
                     toolTip1.SetToolTip(btnSampleSpeak, QuadaRen.Properties.Resources.szgwt);
                     btnResultSpeak.Enabled = false;
                 }
                 else // turn on Replace Result
                 {
-                    btnResultSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_STOP();
+                    btnResultSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_STOP;
                     toolTip1.SetToolTip(btnResultSpeak, QuadaRen.Properties.Resources.zgrdzj);
                     btnSampleSpeak.Enabled = false;
                 }
             }
             else
             {
-                btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY();
+                btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY;
                 btnSampleSpeak.Enabled = true;
-                btnResultSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY();
+                btnResultSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY;
                 btnResultSpeak.Enabled = true;
                 toolTip1.SetToolTip(btnSampleSpeak, QuadaRen.Properties.Resources.dfhfhfrgthhdsd);
                 toolTip1.SetToolTip(btnResultSpeak, QuadaRen.Properties.Resources.fg654);
@@ -298,19 +298,19 @@ namespace QuadaRen
         private void isModifiedListener()
         {
             // update IsModified
-            bool set = !(DalvaNoLib.StringUtilities.AreEquivalent(txtRuleName.Text, m_ctfm.Name)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtDescription.Text, m_ctfm.Description)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtCreator.Text, m_ctfm.DisplayedAuthor)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtVersion.Text, m_ctfm.Version)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtMatch.Text, m_ctfm.RegExMatch)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtReplace.Text, m_ctfm.RegExReplace)
+            bool set = !(Text2GoLib.StringUtilities.AreEquivalent(txtRuleName.Text, m_ctfm.Name)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtDescription.Text, m_ctfm.Description)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtCreator.Text, m_ctfm.DisplayedAuthor)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtVersion.Text, m_ctfm.Version)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtMatch.Text, m_ctfm.RegExMatch)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtReplace.Text, m_ctfm.RegExReplace)
                     && getRegExOoptions() == m_ctfm.RegExOptions
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtSample.Text, m_ctfm.SampleText)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(cbxVoice.Text, m_ctfm.Voice)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtSample.Text, m_ctfm.SampleText)
+                    && Text2GoLib.StringUtilities.AreEquivalent(cbxVoice.Text, m_ctfm.Voice)
                     && cbxBucketFolder.SelectedItem == (object)m_ctfm.ParentCollection
-                    && DalvaNoLib.StringUtilities.AreEquivalent(cbxVendor.Text, m_ctfm.Vendor)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(cbxLangVar.Text, m_ctfm.LanguageVariant)
-                    && DalvaNoLib.StringUtilities.AreEquivalent(txtWebsite.Text, m_ctfm.Website));
+                    && Text2GoLib.StringUtilities.AreEquivalent(cbxVendor.Text, m_ctfm.Vendor)
+                    && Text2GoLib.StringUtilities.AreEquivalent(cbxLangVar.Text, m_ctfm.LanguageVariant)
+                    && Text2GoLib.StringUtilities.AreEquivalent(txtWebsite.Text, m_ctfm.Website));
             if (m_IsModified != set)
                 m_IsModified = set;
 
@@ -362,11 +362,11 @@ namespace QuadaRen
         private bool saveRule()
         {
             // query state of UI
-            DalvaNoServerLib.TextTransform.TextCleanupRules tfms = cbxBucketFolder.SelectedItem
-                                    as DalvaNoServerLib.TextTransform.TextCleanupRules;
+            Text2GoServerLib.TextTransform.TextCleanupRules tfms = cbxBucketFolder.SelectedItem
+                                    as Text2GoServerLib.TextTransform.TextCleanupRules;
             // The old collection is read before ParentCollection is overwritten below. A new rule
             // has none, so it always goes through the add branch.
-            DalvaNoServerLib.TextTransform.TextCleanupRules oldbucket = m_newRule ? null : m_ctfm.ParentCollection;
+            Text2GoServerLib.TextTransform.TextCleanupRules oldbucket = m_newRule ? null : m_ctfm.ParentCollection;
 
             // a rule can only be saved into a folder
             if (tfms == null)
@@ -392,7 +392,7 @@ namespace QuadaRen
             // if change folder, put into new folder and save both folders, else just
             //  save one folder
             tfms.IsModified = true;
-            DalvaNoServerLib.TextTransform.TextCleanupRuleLibrary ctfmlib = m_transforms.TextCleanupRuleLibraries;
+            Text2GoServerLib.TextTransform.TextCleanupRuleLibrary ctfmlib = m_transforms.TextCleanupRuleLibraries;
             // Moving a rule from collection A to B adds it to B and saves B, then removes it from
             // A and saves A. If the collection is unchanged, only that one file is written.
             if ((object)tfms != (object)oldbucket)
@@ -442,7 +442,7 @@ namespace QuadaRen
             // loaded document.
             if (m_bHelpOpen && webHelp.Document == null) // load once on first expand
             {
-                string url = QuadaRen.Properties.Resources.wergdthwregwrth + System.IO.Path.Combine(DalvaNoLib.FileUtilities.DalvaNoHelpDirectory,
+                string url = QuadaRen.Properties.Resources.wergdthwregwrth + System.IO.Path.Combine(Text2GoLib.FileUtilities.Text2GoHelpDirectory,
                                         QuadaRen.Properties.Resources.werg65);
                 webHelp.Navigate(url);
             }
@@ -455,7 +455,7 @@ namespace QuadaRen
         private void refreshHelpControlUI()
         {
             // switch icons on help button
-            btnShowHelp.Image = m_bHelpOpen ? QuadaRen.Properties.Resources.TwoArrow() : QuadaRen.Properties.Resources.ExpandArrow();
+            btnShowHelp.Image = m_bHelpOpen ? QuadaRen.Properties.Resources.TwoArrow : QuadaRen.Properties.Resources.ExpandArrow;
             toolTip1.SetToolTip(btnShowHelp, m_bHelpOpen ? QuadaRen.Properties.Resources.wewqfgrweaaaf : QuadaRen.Properties.Resources.sfsesdfes234);
         }
 
@@ -884,7 +884,7 @@ namespace QuadaRen
             // 
             // btnShowHelp
             // 
-            this.btnShowHelp.Image = QuadaRen.Properties.Resources.ExpandArrow();
+            this.btnShowHelp.Image = QuadaRen.Properties.Resources.ExpandArrow;
             this.btnShowHelp.Location = new System.Drawing.Point(428, 125);
             this.btnShowHelp.Name = "btnShowHelp";
             this.btnShowHelp.Size = new System.Drawing.Size(23, 23);
@@ -905,7 +905,7 @@ namespace QuadaRen
             // 
             // btnResultSpeak
             // 
-            this.btnResultSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY();
+            this.btnResultSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY;
             this.btnResultSpeak.Location = new System.Drawing.Point(428, 290);
             this.btnResultSpeak.Name = "btnResultSpeak";
             this.btnResultSpeak.Size = new System.Drawing.Size(23, 23);
@@ -915,7 +915,7 @@ namespace QuadaRen
             // 
             // btnSampleSpeak
             // 
-            this.btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY();
+            this.btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_PLAY;
             this.btnSampleSpeak.Location = new System.Drawing.Point(428, 218);
             this.btnSampleSpeak.Name = "btnSampleSpeak";
             this.btnSampleSpeak.Size = new System.Drawing.Size(23, 23);
@@ -1001,12 +1001,12 @@ namespace QuadaRen
         //
         //--------------------------------------------------------------------------
 
-        private DalvaNoServerLib.TextTransform.TextCleanupRule m_ctfm;
+        private Text2GoServerLib.TextTransform.TextCleanupRule m_ctfm;
         /// <summary>
         /// This is the server used for voice names, speech and the IsSpeakingChanged event.
         /// </summary>
-        private DalvaNoLocalServer m_localServer;
-        private DalvaNoServerLib.TextTransform.LanguageTransforms m_transforms;
+        private Text2GoLocalServer m_localServer;
+        private Text2GoServerLib.TextTransform.LanguageTransforms m_transforms;
         private bool m_IsInit;
         /// <summary>
         /// Decides which speak button becomes the stop button while speech is in progress.

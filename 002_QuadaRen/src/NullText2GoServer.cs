@@ -51,12 +51,12 @@ namespace QuadaRen
         public AsyncListModel<Text2GoDoc> FailedDocuments { [MethodImpl(MethodImplOptions.NoInlining)] get { return failedDocuments; } }
         public bool IsProcessing { [MethodImpl(MethodImplOptions.NoInlining)] get { return false; } }
         /// <summary>
-        /// The state is fixed at TEXT_ADDED whatever IsProcessing says, and IsProcessing is always
+        /// The state is fixed at NonProcessed whatever IsProcessing says, and IsProcessing is always
         /// false here.
         /// </summary>
-        public Text2GoDocState ProcessingDocumentState { [MethodImpl(MethodImplOptions.NoInlining)] get { return Text2GoDocState.TEXT_ADDED; } }
+        public Text2GoDocState ProcessingDocumentState { [MethodImpl(MethodImplOptions.NoInlining)] get { return Text2GoDocState.NonProcessed; } }
         /// <summary>
-        /// Builds a fresh status object on each read: the state is IDLE and the description is
+        /// Builds a fresh status object on each read: the state is Idle and the description is
         /// looked up from the string resources by a fixed key. Two reads therefore never return the
         /// same instance.
         /// </summary>
@@ -64,7 +64,7 @@ namespace QuadaRen
             get 
             {
                 Text2GoStatus status = new Text2GoStatus();
-                status.State = Text2GoState.IDLE;
+                status.State = Text2GoState.Idle;
                 status.DetailedDescription = StringResources.Get(10164);
                 return status;
             } 
@@ -355,7 +355,7 @@ namespace QuadaRen
         /// Returns null for every voice name.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public TextTransform.LanguageTransforms GetLanguageTransformsForVoice(string voiceName)
+        public Text2GoServerLib.TextTransform.LanguageTransforms GetLanguageTransformsForVoice(string voiceName)
         {
             return null;
         }

@@ -41,7 +41,7 @@ namespace QuadaRen
     CheckPronunciationDlg pronDlg;
     /// <summary>
     /// List that OnEditEnded removes the edited entry from and re-adds it to, while rows themselves
-    /// are read through the grid's PronList.
+    /// are read through the grid's TheArray.
     /// </summary>
     IListModel sourceList;
 
@@ -125,7 +125,7 @@ namespace QuadaRen
           // Switch to <that text> pronunciation.
           string key = "state_" + entry.State;
           switchPronMenu.Text = String.Format("Switch to {0} pronunciation",
-            Resources.language.GetString(key));
+            Resources.ResourceManager.GetString(key));
           // States not listed in the switch leave the image null, so the item shows no icon.
           Image image = null;
           switch (entry.State)
@@ -241,7 +241,7 @@ namespace QuadaRen
       // Grid row minus fixed header rows gives the list index: with one fixed row, grid row 3 is
       // entry 2.
       IListModel pronList
-        = ((PronunciationGrid)sender.Grid).PronList;
+        = ((PronunciationGrid)sender.Grid).TheArray;
       PronCheckEntry entry =
         (PronCheckEntry)pronList[sender.Position.Row - sender.Grid.FixedRows];
       // Only entries still in the New state may be edited; for any other state the edit is
@@ -257,7 +257,7 @@ namespace QuadaRen
     {
       base.OnEditEnded(sender, e);
       IListModel pronList
-        = ((PronunciationGrid)sender.Grid).PronList;
+        = ((PronunciationGrid)sender.Grid).TheArray;
       // when the display changes, e.g. when corrections are clicked, modifications
       // to the display rows must be mapped to changes in the pronList, but if
       // display rows are removed and others become "empty" then display rows can have

@@ -16,7 +16,7 @@ namespace QuadaRen
     protected override void PrepareView(SourceGrid.CellContext context)
     {
       base.PrepareView(context);
-      Text2GoLib.Models.IListModel pronList = ((PronunciationGrid)context.Grid).PronList;
+      Text2GoLib.Models.IListModel pronList = ((PronunciationGrid)context.Grid).TheArray;
       PronCheckEntry entry =
         (PronCheckEntry)(pronList[context.Position.Row - context.Grid.FixedRows]);
       // shade correct/incorrect words

@@ -16,7 +16,14 @@ namespace QuadaRen
         Misspelt = 2,
         CorrectlySpelt = 4,
         CorrectedPron = 8,
-        CorrectPron = 16
+        CorrectPron = 16,
+        /// <summary>
+        /// Sets of the states above, passed as the check dialog's filter.
+        /// </summary>
+        all = New | Misspelt | CorrectlySpelt | CorrectedPron | CorrectPron,
+        Failed = New | Misspelt,
+        Passed = CorrectlySpelt | CorrectedPron | CorrectPron,
+        SelectedTextOnly = CorrectedPron
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ namespace QuadaRen {
 			// SourceGridException. With no list bound, Count equals FixedColumns, so every data
 			// column fails here.
 			if (p_iCol >= Columns.Count)
-				throw new SourceGridException(Resources.InvalidColumnIndex);
+				throw new SourceGridException(Properties.Resources.InvalidColumnIndex);
 
 			if (p_iCol < FixedColumns)
 				return m_rowHeader;
@@ -58,7 +58,7 @@ namespace QuadaRen {
 				return propGridColumn.HeaderCell ;
 
 			if (p_iRow >= Rows.Count)
-				throw new SourceGridException(Resources.InvalidRowIndex);
+				throw new SourceGridException(Properties.Resources.InvalidRowIndex);
 
 			SourceGrid.Cells.ICellVirtual cell = propGridColumn.GetCell(this, p_iRow, p_iCol) ;
 
@@ -220,7 +220,7 @@ namespace QuadaRen {
 		}
 		public virtual void SetValue(SourceGrid.CellContext cellContext, object p_Value)
 		{
-			throw new ApplicationException(Resources.ArrayPropertyGridColumnsAreReadOnly);
+			throw new ApplicationException(Properties.Resources.ArrayPropertyGridColumnsAreReadOnly);
 		}
 	}
 

@@ -233,6 +233,42 @@ namespace QuadaRen
         }
 
         /// <summary>
+        /// Command names and menu texts.
+        /// </summary>
+        public static string Options
+        {
+            get { return Properties.Resources.Options; }
+        }
+        public static string ResumeSpeaking
+        {
+            get { return Properties.Resources.ResumeSpeaking; }
+        }
+        public static string SpeakFromClipboard
+        {
+            get { return Properties.Resources.SpeakFromClipboard; }
+        }
+        public static string Status
+        {
+            get { return Properties.Resources.Status; }
+        }
+        public static string UninstallTrialVoice
+        {
+            get { return Properties.Resources.UninstallTrialVoice; }
+        }
+        public static string CheckPronunciation
+        {
+            get { return Properties.Resources.CheckPronunciation; }
+        }
+        public static string SpeakSelected
+        {
+            get { return Properties.Resources.SpeakSelected; }
+        }
+        public static string CheckAllWordsMenuText
+        {
+            get { return Properties.Resources.CheckAllWordsMenuText; }
+        }
+
+        /// <summary>
         /// Looks up any resource by name for the culture set in Properties.Resources.Culture. When
         /// that culture is null, ResourceManager uses the current UI culture, and an unknown name
         /// yields null rather than an exception. The result is typed Object, so callers must check

@@ -1230,7 +1230,7 @@ namespace QuadaRen
                                 string url = TextSource.Url;
                                 string s = string.Empty;
                                 if (!string.IsNullOrEmpty(url))
-                                        s = string.Format("Controls.Menu.Item.Open.Clipboard.URL.Value", StringUtilities.GetHostNameFromURL(url));
+                                        s = string.Format(Properties.Resources.ResourceManager.GetString("Controls.Menu.Item.Open.Clipboard.URL.Value"), StringUtilities.GetHostNameFromURL(url));
                                 if (!string.IsNullOrEmpty(url))
                                 {
                                         _OpenClipboardUrlMenu.Enabled = true;

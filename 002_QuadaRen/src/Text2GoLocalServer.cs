@@ -25,7 +25,7 @@ namespace QuadaRen
         private static IpcChannel sIpcClientChannel = null;
 
         private bool sIsCreatingRemoteConnection = false;
-        private IText2GoServer sRemoteServer = new NullRemoteServer();
+        private IText2GoServer sRemoteServer = new NullText2GoServer();
         private int sRemoteProcessId = 0;
 
         private System.ComponentModel.IContainer components = null;
@@ -234,7 +234,7 @@ namespace QuadaRen
             }
         }
 
-        public TextTransform.LanguageTransforms LanguageTransformsForCurrentVoice
+        public Text2GoServerLib.TextTransform.LanguageTransforms LanguageTransformsForCurrentVoice
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return GetLanguageTransformsForVoice(this.CurrentVoiceName); }
@@ -553,7 +553,7 @@ namespace QuadaRen
                         break;
 
                     case ABOUT_DIALOG:
-                        mTextGoDialog = new Text2GoAboutDlg();
+                        mTextGoDialog = new Text2GoUi.AboutForm();
                         break;
 
                     case DICTIONARIES_DIALOG:
@@ -639,7 +639,7 @@ namespace QuadaRen
         #region Transforms
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public TextTransform.LanguageTransforms GetLanguageTransformsForVoice(String voiceName)
+        public Text2GoServerLib.TextTransform.LanguageTransforms GetLanguageTransformsForVoice(String voiceName)
         {
             return RemoteServer.GetLanguageTransformsForVoice(voiceName);
         }
@@ -1052,10 +1052,10 @@ namespace QuadaRen
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void mDummyRemoteServerProcess()
         {
-            if (!(sRemoteServer is NullRemoteServer))
+            if (!(sRemoteServer is NullText2GoServer))
             {
                 shutdownRemoteServerProcess(true);
-                sRemoteServer = new NullRemoteServer();
+                sRemoteServer = new NullText2GoServer();
                 notifyConnectionStateChanged();
             }
         }
@@ -1141,7 +1141,7 @@ namespace QuadaRen
                     ChannelServices.RegisterChannel(channel, false);
                     if (!sRegisteredWellKnownClientType)
                     {
-                        RemotingConfiguration.RegisterWellKnownClientType(typeof(Text2GoServer), "Text2GoServer.rem");
+                        RemotingConfiguration.RegisterWellKnownClientType(typeof(Text2GoServer), "ipc://" + Text2GoServerRegistration.PortName + "/Text2GoServer.rem");
                         sRegisteredWellKnownClientType = true;
                     }
 

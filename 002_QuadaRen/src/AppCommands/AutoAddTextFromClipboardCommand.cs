@@ -53,7 +53,7 @@ namespace QuadaRen.AppCommands
 
         public override void Execute()
         {
-            Server.IsAutoSpeakFromClipboardEnabled = m_fEnable;
+            Server.IsAutoAddFromClipboardEnabled = m_fEnable;
         }
     }
 }

@@ -52,10 +52,10 @@ namespace QuadaRen.AppCommands
             //check document language to identify whether it is pdf file
             string lang = parameters["DocLang"];
             bool isPdfDoc = false;
-            string pdfDocMenu = QuadaRen.Properties.Resources.pdf();
+            string pdfDocMenu = QuadaRen.Properties.Resources.pdf;
             if (!string.IsNullOrEmpty(lang))
             {
-                pdfDocMenu = QuadaRen.Properties.Resources.pdf1();
+                pdfDocMenu = QuadaRen.Properties.Resources.pdf1;
                 // Case-insensitive suffix test: "ABC.PDF" matches and "html" does not. On no match
                 // the markers below become <!-- and -->, which comments the item out.
                 isPdfDoc = lang.ToLower().EndsWith("pdf") || lang.ToLower().EndsWith("epub");
@@ -65,7 +65,7 @@ namespace QuadaRen.AppCommands
                 pdfDocMenu = pdfDocMenu.Replace("[#DocLang#]", isPdfDoc ? SecurityElement.Escape(lang) : string.Empty);
             }
 
-            string menu = QuadaRen.Properties.Resources.main_menu();
+            string menu = QuadaRen.Properties.Resources.main_menu;
             menu = menu.Replace("[#pdf_menu#]", pdfDocMenu);
 
 

@@ -5,6 +5,7 @@
  * direction to the server's Skip method and reads nothing from the request.
  */
 using Text2GoLib;
+using QuadaRen.Properties;
 
 namespace QuadaRen.AppCommands
 {
