@@ -16,10 +16,10 @@ namespace ImageHandlers {
         internal ImageHandler()
             : base("data") {
 
-            this.Prefixes().Add("png");
-            this.Prefixes().Add("jpg");
-            this.Prefixes().Add("gif");
-            this.Prefixes().Add("ico");
+            this.Prefixes.Add("png");
+            this.Prefixes.Add("jpg");
+            this.Prefixes.Add("gif");
+            this.Prefixes.Add("ico");
 
         }
 

@@ -24,7 +24,7 @@ namespace LocalHttpServer {
             : base() {
             //アイコンの生成
             MemoryStream stream = new MemoryStream();
-            Resources.PanelBitmap().Save(stream, System.Drawing.Imaging.ImageFormat.Gif);
+            Resources.PanelBitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Gif);
             this.favoriteIconResource = stream.ToArray();
         }
 
@@ -63,7 +63,7 @@ namespace LocalHttpServer {
 
         // ディレクトリサーバの追加
         internal void RegisterHandler(RouteHandler dir) {
-            foreach (string ext in dir.Prefixes()) this.dirResources[ext] = dir;
+            foreach (string ext in dir.Prefixes) this.dirResources[ext] = dir;
         }
 
         //接続の受け入れ
@@ -138,10 +138,12 @@ namespace LocalHttpServer {
             outputSource = outputSource.ToLower();
             if (outputSource.EndsWith("favicon.ico")) {
                 //アイコン
-                outputSource = outputSource.Substring(0, outputSource.Length - 10);
+                outputSource = outputSource.Substring(0, outputSource.Length - 11);
                 response.ContentType = "image/x-icon";
                 response.ContentLength64 = this.favoriteIconResource.Length;
                 stream.Write(this.favoriteIconResource, 0, this.favoriteIconResource.Length);
+                stream.Close();
+                return;
             }
 
             //出力データの決定

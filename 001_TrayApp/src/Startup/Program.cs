@@ -15,6 +15,14 @@ namespace Startup {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
+            // What an installer would have written, when missing: the program's path, its help folder
+            // and the folder of the sound effects shipped beside it.
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\MelteVio\Text To Go")) {
+                if (key.GetValue("PathName") == null) key.SetValue("PathName", Application.ExecutablePath);
+                if (key.GetValue("HelpPath") == null) key.SetValue("HelpPath", Application.StartupPath);
+                if (key.GetValue("SoundEffectsPath") == null) key.SetValue("SoundEffectsPath", System.IO.Path.Combine(Application.StartupPath, "SoundEffects"));
+            }
+
             MainForm form = null;
             try {
                 form = new MainForm();

@@ -231,7 +231,7 @@ namespace TrayApp {
             // 
             // exitMenuItem
             // 
-            this.exitMenuItem.Image = global::Text2GoServer.Properties.Resources.ButtonBitmap();
+            this.exitMenuItem.Image = global::Text2GoServer.Properties.Resources.ButtonBitmap;
             this.exitMenuItem.Name = "exitMenuItem";
             this.exitMenuItem.Size = new System.Drawing.Size(162, 22);
             this.exitMenuItem.Text = "E&xit";

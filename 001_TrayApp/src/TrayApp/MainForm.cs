@@ -170,7 +170,7 @@ namespace TrayApp
             Boolean b = theServer.CanTrialVoiceBeDownloaded;
 
             if (b) {
-                TrialPrompt.TrialPromptForm dlg = new TrialPrompt.TrialPromptForm();
+                Text2GoDialogs.ResultDialog dlg = new Text2GoDialogs.ResultDialog();
                 DialogResult dr = dlg.ShowDialog();
                 // Retry means the user declines the trial: pending settings are reverted first so
                 // only the interest flag is changed and applied.
@@ -354,11 +354,11 @@ namespace TrayApp
 
         private void onNotifyIconClicked(object sender, System.EventArgs e)
         {
-            // Resolves a non-public NotifyIcon method by name at run time; if it is not found, mi
-            // is null and Invoke throws.
+            // Resolves a non-public NotifyIcon method by name at run time; where it does not exist
+            // (Mono), the NotifyIcon opens its menu on a right-click itself.
             MethodInfo mi = typeof(NotifyIcon).GetMethod("WmMouseUp",
                   BindingFlags.NonPublic | BindingFlags.Instance);
-            mi.Invoke(notifyIcon, null);
+            if (mi != null) mi.Invoke(notifyIcon, null);
         }
 
         /// <summary>
@@ -394,17 +394,17 @@ namespace TrayApp
             Text2GoStatus status = theServer.Status;
             switch (status.State)
             {
-                case Text2GoState.Converting:
+                case Text2GoState.ConvertingText:
                     flashNotifyIcon.Bitmap = QuadaRen.SharedProperties.ConvertingText;
                     break;
-                case Text2GoState.iTunesImporting:
+                case Text2GoState.ConvertingAudio:
                     flashNotifyIcon.Bitmap = QuadaRen.SharedProperties.ITunesImporting;
                     break;
-                case Text2GoState.DownloadingPronUpdatesSlow:
-                case Text2GoState.DownloadingPronUpdatesQuick:
+                case Text2GoState.DownloadingRes:
+                case Text2GoState.PreparingRes:
                     flashNotifyIcon.Bitmap = QuadaRen.SharedProperties.UpdatingAnimation;
                     break;
-                case Text2GoState.DownloadingVoices:
+                case Text2GoState.ExtractingEBook:
                     flashNotifyIcon.Bitmap = QuadaRen.SharedProperties.DownloadEBook;
                     break;
                 default:
@@ -412,7 +412,7 @@ namespace TrayApp
                     break;
             }
 
-            string sToolTip = (status.State == Text2GoState.Ready)
+            string sToolTip = (status.State == Text2GoState.Idle)
                 ? "Text2Go - Ready"
                 : "Text2Go - " + status.DetailedDescription;
 
