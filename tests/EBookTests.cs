@@ -23,7 +23,7 @@ namespace Tests
         HttpListener listener;
         string oldDownloadFolder;
         PreviewEBookMode oldPreview;
-        bool oldExplorer, oldSounds;
+        bool oldExplorer, oldSounds, oldWebPageImage;
 
         public EBookTests()
         {
@@ -34,11 +34,15 @@ namespace Tests
             oldPreview = server.SettingsUpdater.PreviewEBook;
             oldExplorer = server.SettingsUpdater.DisplayMp3FilesInExplorer;
             oldSounds = server.SettingsUpdater.IsSoundEffectsEnabled;
+            oldWebPageImage = server.SettingsUpdater.UseWebPageImage;
             server.SettingsUpdater.EBookDownloadFolder = Path.Combine(dir, "downloads");
             server.SettingsUpdater.PreviewEBook = PreviewEBookMode.Always;
             server.SettingsUpdater.MP3OutputFolder = Path.Combine(dir, "mp3");
             server.SettingsUpdater.DisplayMp3FilesInExplorer = false;
             server.SettingsUpdater.IsSoundEffectsEnabled = false;
+            // A web page capture starts a second Windows Forms thread, which Mono's X11 driver
+            // lets steal events that a later dialog of this process waits for.
+            server.SettingsUpdater.UseWebPageImage = false;
             server.SettingsUpdater.apply();
             server.EBookDocToEditAdded += delegate { docsAdded.Release(); };
         }
@@ -52,6 +56,7 @@ namespace Tests
             server.SettingsUpdater.MP3OutputFolder = string.Empty;
             server.SettingsUpdater.DisplayMp3FilesInExplorer = oldExplorer;
             server.SettingsUpdater.IsSoundEffectsEnabled = oldSounds;
+            server.SettingsUpdater.UseWebPageImage = oldWebPageImage;
             server.SettingsUpdater.apply();
             server.shutDown();
             if (listener != null)

@@ -158,7 +158,8 @@ namespace QuadaRen
                 regexReplace.Text = rule.RegExReplace;
                 toolTip.SetToolTip(regexReplace, regexReplace.Text);
 
-                regexOptions.Text = rule.RegExOptions.ToString();
+                // Read by value: a call on a field of the remote rule fails across domains.
+                regexOptions.Text = Convert.ToString(rule.RegExOptions);
                 toolTip.SetToolTip(regexOptions, regexOptions.Text);
 
                 voice.Text = rule.Voice;

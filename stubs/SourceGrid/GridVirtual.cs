@@ -540,9 +540,14 @@ namespace SourceGrid
 
         public abstract AutoSizeMode GetAutoSizeMode(int row);
 
-        /// <summary>Tells the grid that Count may have changed.</summary>
+        /// <summary>
+        /// Tells the grid that Count may have changed; a grid that lost the active cell's row drops
+        /// its selection and active cell.
+        /// </summary>
         public void RowsChanged()
         {
+            if (Grid.Selection.ActivePosition.Row >= Count)
+                Grid.Selection.ResetSelection(false);
             Grid.RefreshLayout();
         }
     }

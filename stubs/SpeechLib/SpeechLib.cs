@@ -346,6 +346,10 @@ namespace SpeechLib
             catch (InvalidOperationException)
             {
             }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // The engine ended between the check and the kill.
+            }
             Monitor.PulseAll(sync);
         }
 

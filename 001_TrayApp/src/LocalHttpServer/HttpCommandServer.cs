@@ -78,7 +78,9 @@ namespace LocalHttpServer {
                 Text2GoLib.EventLogUtilities.logException(Text2GoLib.EventLogSource.SV, e);
             }
             finally {
-                this.listener.BeginGetContext(OnRequestReceived, null);
+                // Stop may have run meanwhile: a stopped server accepts no further request.
+                HttpListener current = this.listener;
+                if (current != null) current.BeginGetContext(OnRequestReceived, null);
             }
         }
 

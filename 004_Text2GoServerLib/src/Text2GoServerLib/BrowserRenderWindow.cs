@@ -310,7 +310,9 @@ namespace Text2GoServerLib
 			mWebBrowser.Stop();
 
 			// Writes Constants.kStandardErrorPageContent into a fresh document, replacing whatever
-			// the browser had loaded.
+			// the browser had loaded. A browser without an engine (Mono's) loads no document.
+			if (mWebBrowser.Document == null)
+				return;
 			mWebBrowser.Document.OpenNew(false);
 			mWebBrowser.Document.Write(Constants.kStandardErrorPageContent);
 		}
