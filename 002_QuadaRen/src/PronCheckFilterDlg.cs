@@ -5,7 +5,6 @@
  * An edit open in the grid is ended first, without keeping it, so the selection can move.
  */
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using SourceGrid;
 using Text2GoLib.Models;

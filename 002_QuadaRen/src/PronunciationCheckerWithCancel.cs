@@ -16,7 +16,7 @@ namespace QuadaRen
     internal class PronunciationCheckerWithCancel
     {
         internal enum CheckerState { Idle, Running, Paused }
-        internal enum PronCheckPositionReference { Beginning, CurrentWord }
+        internal enum PronCheckPositionReference { Beginning }
 
         public event EventHandler PronChecked;
 
@@ -62,9 +62,8 @@ namespace QuadaRen
         }
 
         /// <summary>
-        /// rows are grid rows, header rows included. From the beginning the run starts at its
-        /// first word; from the current word it keeps its place. dictId is not needed for
-        /// listening.
+        /// rows are grid rows, header rows included. The run starts at its first word. dictId is
+        /// not needed for listening.
         /// </summary>
         internal void ResumeChecking(int[] rows, string dictId, PronCheckPositionReference from)
         {
@@ -79,8 +78,7 @@ namespace QuadaRen
                     mRows.Add(row);
                 }
             }
-            if (from == PronCheckPositionReference.Beginning || mPosition > mWords.Count)
-                mPosition = 0;
+            mPosition = 0;
             Resume();
         }
 

@@ -13,7 +13,3 @@ namespace Text2GoLocalServerTypes
 namespace Text2GoServerLib.Audio
 {
 }
-
-namespace Text2Go.Common
-{
-}

@@ -45,7 +45,6 @@ namespace Ionic.Utils.Zip
 
         public string TempFileFolder
         {
-            get { return zip.TempFileFolder; }
             set { zip.TempFileFolder = value; }
         }
 

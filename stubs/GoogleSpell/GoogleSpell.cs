@@ -30,7 +30,6 @@ namespace GoogleSpell
     public class SpellCorrection
     {
         public int Offset;
-        public int Length;
         public string[] Suggestions;
     }
 
@@ -63,7 +62,7 @@ namespace GoogleSpell
                 previous = word;
                 if (skip || IsKnown(words, word))
                     continue;
-                corrections.Add(new SpellCorrection { Offset = m.Index, Length = word.Length, Suggestions = Suggest(words, word.ToLower()) });
+                corrections.Add(new SpellCorrection { Offset = m.Index, Suggestions = Suggest(words, word.ToLower()) });
             }
             return new SpellResult { Error = 0, Corrections = corrections.ToArray() };
         }

@@ -81,7 +81,7 @@ namespace IdSharp.Tagging.ID3v2
                 if (!string.IsNullOrEmpty(PublisherUrl))
                     TagLib.Id3v2.UrlLinkFrame.Get(tag, "WPUB", true).Text = new[] { PublisherUrl };
                 foreach (IComments c in comments)
-                    tag.AddFrame(new TagLib.Id3v2.CommentsFrame(c.Description ?? string.Empty, "eng") { Text = c.Value ?? string.Empty });
+                    tag.AddFrame(new TagLib.Id3v2.CommentsFrame(string.Empty, "eng") { Text = c.Value ?? string.Empty });
                 tag.Pictures = pictures.Where(p => p.Picture != null).Select(p => (TagLib.IPicture)ToPicture(p)).ToArray();
                 file.Save();
             }
@@ -92,7 +92,7 @@ namespace IdSharp.Tagging.ID3v2
             using (MemoryStream ms = new MemoryStream())
             {
                 p.Picture.Save(ms, ImageFormat.Png);
-                return new TagLib.Picture(new TagLib.ByteVector(ms.ToArray())) { MimeType = "image/png", Type = TagLib.PictureType.FrontCover, Description = p.Description ?? string.Empty };
+                return new TagLib.Picture(new TagLib.ByteVector(ms.ToArray())) { MimeType = "image/png", Type = TagLib.PictureType.FrontCover, Description = string.Empty };
             }
         }
     }
@@ -109,29 +109,24 @@ namespace IdSharp.Tagging.ID3v2.Frames
 
     public interface IFrame { }
 
-    public interface IComments : ITextEncoding
+    public interface IComments
     {
-        string Description { get; set; }
         string Value { get; set; }
     }
 
     public interface IAttachedPicture : ITextEncoding
     {
-        string Description { get; set; }
         Image Picture { get; set; }
     }
 
     public class CommentsFrame : IComments
     {
-        public EncodingType TextEncoding { get; set; }
-        public string Description { get; set; }
         public string Value { get; set; }
     }
 
     public class AttachedPictureFrame : IAttachedPicture
     {
         public EncodingType TextEncoding { get; set; }
-        public string Description { get; set; }
         public Image Picture { get; set; }
     }
 

@@ -6,12 +6,9 @@ namespace Licensing
 {
     internal class KeyGenerator
     {
-        // The validation parameters the library is set up with, kept as given.
-        private static string validationParameters;
-
+        // Sets up the library with its validation parameters, which this stand-in has no use for.
         internal static void IWv10ohTl(string parameters)
         {
-            validationParameters = parameters;
         }
 
         // Checks a licence key and returns the licence it grants; this stand-in has no means to

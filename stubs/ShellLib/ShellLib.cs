@@ -8,7 +8,7 @@ namespace ShellLib
 {
     public class ShellFileOperation
     {
-        public enum FileOperations { FO_MOVE = 1, FO_COPY = 2, FO_DELETE = 3, FO_RENAME = 4 }
+        public enum FileOperations { FO_DELETE = 3 }
 
         [Flags]
         public enum ShellFileOperationFlags { FOF_NOCONFIRMATION = 0x10, FOF_ALLOWUNDO = 0x40 }

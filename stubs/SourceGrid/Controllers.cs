@@ -1,5 +1,5 @@
 // Stand-in for SourceGrid (cell controllers, written from the callers in 002_QuadaRen): the grid
-// passes each mouse, edit and value event of a cell to the controllers added to that cell.
+// passes each mouse and edit event of a cell to the controllers added to that cell.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -69,17 +69,9 @@ namespace SourceGrid.Cells.Controllers
                 controller.OnEditEnded(sender, e);
         }
 
-        public override void OnValueChanging(CellContext sender, DevAge.ComponentModel.ValueEventArgs e)
-        {
-            foreach (ControllerBase controller in Of(sender))
-                controller.OnValueChanging(sender, e);
-        }
-
         /// <summary>The cell is repainted with its new value.</summary>
         public override void OnValueChanged(CellContext sender, EventArgs e)
         {
-            foreach (ControllerBase controller in Of(sender))
-                controller.OnValueChanged(sender, e);
             sender.Grid.Invalidate(sender.Grid.CellBounds(sender.Position));
         }
 

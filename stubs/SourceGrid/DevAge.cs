@@ -9,11 +9,7 @@ namespace DevAge.ComponentModel
     {
         public ValueEventArgs(object value)
         {
-            Value = value;
         }
-
-        /// <summary>The value about to be stored.</summary>
-        public object Value { get; private set; }
     }
 }
 

@@ -19,7 +19,6 @@ namespace SpeechLib
     [Flags]
     public enum SpeechVoiceSpeakFlags
     {
-        SVSFDefault = 0,
         SVSFlagsAsync = 1,
         SVSFPurgeBeforeSpeak = 2,
         SVSFIsXML = 8
@@ -27,9 +26,7 @@ namespace SpeechLib
 
     public enum SpeechStreamSeekPositionType
     {
-        SSSPTRelativeToStart = 0,
-        SSSPTRelativeToCurrentPosition = 1,
-        SSSPTRelativeToEnd = 2
+        SSSPTRelativeToCurrentPosition = 1
     }
 
     public delegate void SpeechEndStreamEventHandler(int StreamNumber, object StreamPosition);
@@ -43,18 +40,16 @@ namespace SpeechLib
     {
         private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-        internal SpObjectToken(string id, string description)
+        internal SpObjectToken(string description)
         {
-            Id = id;
             Description = description;
         }
 
-        public string Id { get; private set; }
         internal string Description;
         internal string EngineVoice;
         internal Dictionary<string, string> Attributes { get { return attributes; } }
 
-        public string GetDescription(int locale = 0)
+        public string GetDescription(int locale)
         {
             return Description;
         }
@@ -123,17 +118,12 @@ namespace SpeechLib
         public SpAudioFormat Format { get; private set; }
 
         /// <summary>
-        /// Moves the position and answers the new one as a decimal, as SAPI does.
+        /// Moves the position from the current one and answers the new one as a decimal, as SAPI does.
         /// </summary>
         public object Seek(object position, SpeechStreamSeekPositionType origin)
         {
             lock (sync)
-            {
-                long offset = Convert.ToInt64(position);
-                SeekOrigin o = origin == SpeechStreamSeekPositionType.SSSPTRelativeToStart ? SeekOrigin.Begin :
-                    origin == SpeechStreamSeekPositionType.SSSPTRelativeToEnd ? SeekOrigin.End : SeekOrigin.Current;
-                return (decimal)data.Seek(offset, o);
-            }
+                return (decimal)data.Seek(Convert.ToInt64(position), SeekOrigin.Current);
         }
 
         public object GetData()
@@ -615,7 +605,7 @@ namespace SpeechLib
                     int priority;
                     if (f.Length < 5 || !Int32.TryParse(f[0], out priority))
                         continue;
-                    SpObjectToken t = new SpObjectToken("espeak-ng/" + f[4], f[3].Replace('_', ' '));
+                    SpObjectToken t = new SpObjectToken(f[3].Replace('_', ' '));
                     t.EngineVoice = f[4];
                     t.Attributes["Name"] = f[3];
                     t.Attributes["Language"] = localeIdOf(f[1]);

@@ -13,7 +13,7 @@ namespace iTunesLib
 
     public enum ITUserPlaylistSpecialKind { ITUserPlaylistSpecialKindNone, ITUserPlaylistSpecialKindFolder, ITUserPlaylistSpecialKindAudiobooks }
 
-    public enum ITCOMDisabledReason { ITCOMDisabledReasonOther }
+    public enum ITCOMDisabledReason { }
 
     public interface IITEncoder { string Format { get; } }
 

@@ -1,7 +1,7 @@
 /*
- * The base types of the application commands. An AppCommandInfo describes one command (its id,
- * name, description, image and whether a hot key may run it) and builds a fresh command for a
- * server each time one is needed. An AppCommand runs once through Execute. An HttpCommand is also
+ * The base types of the application commands. An AppCommandInfo describes one command (its id
+ * and whether a hot key may run it) and builds a fresh command for a server each time one is
+ * needed. An AppCommand runs once through Execute. An HttpCommand is also
  * reached from the local HTTP server: by default its request form runs the plain Execute, and it
  * keeps the request's source and title and writes text back to the caller.
  */
@@ -16,24 +16,15 @@ namespace QuadaRen.AppCommands
     public abstract class AppCommandInfo
     {
         private AppCommandId id;
-        private string name;
-        private string description;
-        private Image image;
         private bool canHaveHotKey;
 
         protected AppCommandInfo(AppCommandId id, string name, string description, Image image, bool canHaveHotKey)
         {
             this.id = id;
-            this.name = name;
-            this.description = description;
-            this.image = image;
             this.canHaveHotKey = canHaveHotKey;
         }
 
         public AppCommandId Id { get { return id; } }
-        public string Name { get { return name; } }
-        public string Description { get { return description; } }
-        public Image Image { get { return image; } }
         public bool CanHaveHotKey { get { return canHaveHotKey; } }
 
         public abstract AppCommand CreateCommand(Text2GoLocalServer server);

@@ -8,7 +8,7 @@ using System;
 namespace Text2GoLib
 {
     [Serializable]
-    public class PlayList : IComparable<PlayList>, IComparable
+    public class PlayList : IComparable<PlayList>
     {
         private string name = String.Empty;
         private PlayListType type = PlayListType.Empty;
@@ -49,11 +49,6 @@ namespace Text2GoLib
                 return 1;
             int result = String.Compare(name, other.name, StringComparison.OrdinalIgnoreCase);
             return result != 0 ? result : type.CompareTo(other.type);
-        }
-
-        int IComparable.CompareTo(object obj)
-        {
-            return CompareTo(obj as PlayList);
         }
 
         public override bool Equals(object obj)

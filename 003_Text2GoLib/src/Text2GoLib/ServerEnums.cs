@@ -23,21 +23,19 @@ namespace Text2GoLib
         Paused,
         Stale,
         NotLoaded,
-        TEXT_ADDED = NonProcessed,
         Finished = ConvertedSuccessfully,
         Error = ConversionFailed
     }
 
     /// <summary>
     /// Bit flags: the kind of list in the low bits, the menu roles above them. Empty (0) is no
-    /// playlist; a Menu entry is the separator line between two exporters' lists.
+    /// playlist; a Text2GoSeparator entry is the separator line between two exporters' lists.
     /// </summary>
     [Flags]
     public enum PlayListType
     {
         Empty = 0,
         iTunesPlayList = 0x1,
-        iTunes = iTunesPlayList,
         Fake = 0x2,
         ASXViaiTunes = 0x4,
         Device = 0x8,
@@ -48,7 +46,6 @@ namespace Text2GoLib
         TargetActionPlayList = 0x100,
         Text2GoHeading = 0x200,
         Text2GoSeparator = 0x400,
-        Menu = Text2GoSeparator,
         New = 0x800
     }
 
@@ -57,11 +54,7 @@ namespace Text2GoLib
         NextSentence,
         NextParagraph,
         PrevSentence,
-        PrevParagraph,
-        NEXT_SENT = NextSentence,
-        NEXT_PARA = NextParagraph,
-        PREV_SENT = PrevSentence,
-        PREV_PARA = PrevParagraph
+        PrevParagraph
     }
 
     public enum PreviewEBookMode

@@ -9,8 +9,6 @@ namespace DocumentParser
 {
     interface DocumentSource
     {
-        string Pathname { get; }
-
         /// <summary>
         /// withImages keeps the images as markup in the text; wholeFile gives the file as one
         /// chapter instead of one entry per paragraph, named after the anchor it starts at.

@@ -1,5 +1,5 @@
 /*
- * An HTML element found in a document: its tag name and its attributes by lower-case name.
+ * An HTML element found in a document: its attributes by lower-case name.
  */
 using System.Collections.Generic;
 
@@ -7,18 +7,7 @@ namespace DocumentParser
 {
     class HtmlElement
     {
-        private string name;
         private Dictionary<string, string> attributes = new Dictionary<string, string>();
-
-        public HtmlElement(string name)
-        {
-            this.name = name;
-        }
-
-        public string Name
-        {
-            get { return name; }
-        }
 
         public Dictionary<string, string> Attributes
         {

@@ -71,7 +71,7 @@ namespace DocumentParser
             List<HtmlElement> elements = new List<HtmlElement>();
             foreach (HtmlNode node in Load().DocumentNode.Descendants(tagName.ToLower()))
             {
-                HtmlElement element = new HtmlElement(node.Name);
+                HtmlElement element = new HtmlElement();
                 foreach (HtmlAttribute attribute in node.Attributes)
                     element.Attributes[attribute.Name.ToLower()] = HtmlEntity.DeEntitize(attribute.Value);
                 elements.Add(element);

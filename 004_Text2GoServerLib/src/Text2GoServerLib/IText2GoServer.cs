@@ -31,7 +31,6 @@ namespace Text2GoServerLib
         List<string> VoiceNames { get; }
         List<string> FriendlyVoiceNames { get; }
         string CurrentVoiceName { get; set; }
-        List<VoiceSettings> VoiceSettingsList { get; }
         PlayList CurrentPlayListName { get; set; }
         List<PlayList> Text2GoPlayListNames { get; }
         TrackExporterState ITunesCurrentState { get; }

@@ -2,7 +2,7 @@
  * The contract of a text import rule and the stage it runs at. Every rule works on the text just
  * added to a document, when addText runs, and on each piece of text just before it is converted
  * to audio; a rule does its work in whichever of its two process methods it needs and hands the
- * other input back unchanged. The stage has four names in the code, all for that one stage.
+ * other input back unchanged.
  */
 using Text2GoLib;
 
@@ -10,16 +10,11 @@ namespace Text2GoServerLib
 {
     public enum RuleStage
     {
-        PLAIN_TEXT_CONVERSION,
-        Preprocess = PLAIN_TEXT_CONVERSION,
-        RA = PLAIN_TEXT_CONVERSION,
-        PreConvert = PLAIN_TEXT_CONVERSION
+        PLAIN_TEXT_CONVERSION
     }
 
     public interface ITextImportRule
     {
-        string Name { get; }
-        string Description { get; }
         RuleStage Stage { get; }
         void process(Text2GoDoc doc);
         string process(string text);

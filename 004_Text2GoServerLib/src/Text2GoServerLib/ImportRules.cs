@@ -13,8 +13,6 @@ namespace Text2GoLib.Rules
     {
         private static readonly Regex Underlined = new Regex(@"(?<![\w_])_([^_\s][^_\r\n]*?)_(?![\w_])");
 
-        public string Name { get { return "Replace underscores with emphasis"; } }
-        public string Description { get { return "Speaks _text between underscores_ with emphasis."; } }
         public RuleStage Stage { get { return RuleStage.PLAIN_TEXT_CONVERSION; } }
 
         public void process(Text2GoDoc doc)
@@ -31,8 +29,6 @@ namespace Text2GoLib.Rules
     {
         public const int PauseMilliseconds = 1000;
 
-        public string Name { get { return "Pause at end of track"; } }
-        public string Description { get { return "Ends every track with a second of silence."; } }
         public RuleStage Stage { get { return RuleStage.PLAIN_TEXT_CONVERSION; } }
 
         public void process(Text2GoDoc doc)

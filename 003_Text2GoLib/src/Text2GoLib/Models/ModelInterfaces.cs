@@ -15,7 +15,6 @@ namespace Text2GoLib.Models
         event ItemsRemovedHandler ItemsRemoved;
         event ItemsChangedHandler ItemsChanged;
         void NotifyItemChanged(object changedItem);
-        void NotifyItemsChanged(IEnumerable<object> changedItems);
     }
 
     /// <summary>
@@ -37,20 +36,9 @@ namespace Text2GoLib.Models
 
     public interface ISelectionModel<T> where T : class
     {
-        event EventHandler SelectionChanged;
-        void SetSelection(T selectedItem);
-        void ClearSelection();
-        T GetSelection();
-        bool isItemSelected(T item);
     }
 
     public interface IGeneralSelectionModel<T> : ISelectionModel<T> where T : class
     {
-        bool IsMultipleSelectionEnabled { get; set; }
-        void SetCompleteSelection(IEnumerable<T> selectedItems);
-        void AddToSelection(IEnumerable<T> selectedItems);
-        void RemoveFromSelection(IEnumerable<T> selectedItems);
-        bool IsSelectionEqualTo(IEnumerable<T> selectedItems);
-        List<T> GetCompleteSelection();
     }
 }
