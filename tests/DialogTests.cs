@@ -164,6 +164,41 @@ namespace Tests
         }
 
         [Fact]
+        public void EditCorrectionsAddsACorrectionByHand()
+        {
+            CheckPronunciationDlg check = Open<CheckPronunciationDlg>("optionsMenuEditCorrectionsCommand");
+            try
+            {
+                // Add opens the word cell of a new first row; the correction is typed in the cell
+                // beside it.
+                PronunciationGrid grid = Field<PronunciationGrid>(check, "_grid");
+                program.OnForm(() =>
+                {
+                    Field<Button>(check, "_btnInsert").PerformClick();
+                    grid.Controls.OfType<TextBox>().Single(c => c.Visible).Text = "Zorblax";
+                    StartedProgram.Call(grid, "EndEdit", true);
+                    new SourceGrid.CellContext(grid, new SourceGrid.Position(1, 1)).StartEdit();
+                    grid.Controls.OfType<TextBox>().Single(c => c.Visible).Text = "zorb lax";
+                    StartedProgram.Call(grid, "EndEdit", true);
+                });
+
+                Press(check, "_btnApply");
+                StartedProgram.WaitUntil(() => program.OnForm(() =>
+                {
+                    Form question = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                    if (question != null)
+                        question.Controls.OfType<Button>().Single(b => b.Text == "No").PerformClick();
+                    return Server.LanguageTransformsForCurrentVoice.PronDictionaryLibraries.TransformCollections.OfType<PronDictionary>()
+                        .Single(d => d.Name == "User Dictionary").Entries.Any(e => e.OriginalWord == "Zorblax" && e.NewWord == "zorb lax");
+                }), "the correction was not saved");
+            }
+            finally
+            {
+                Close(check);
+            }
+        }
+
+        [Fact]
         public void DictionariesAddAndDeleteADictionary()
         {
             TextTransformLibrary library = Server.LanguageTransformsForCurrentVoice.PronDictionaryLibraries;

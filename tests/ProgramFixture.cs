@@ -196,9 +196,7 @@ namespace Tests
 
         public void Dispose()
         {
-            // What Application.Exit raises, then the end of the form's message loop. Mono's
-            // NotifyIcon doesn't join the form's components, so the form's Dispose leaves it to a
-            // finalizer, which fails while a balloon tip shows: it is disposed here.
+            // What Application.Exit raises, then the end of the form's message loop.
             try
             {
                 if (Form != null)
@@ -206,7 +204,6 @@ namespace Tests
                     OnForm(() =>
                     {
                         Call(Form, "onClosing", null, new FormClosingEventArgs(CloseReason.ApplicationExitCall, false));
-                        ((NotifyIcon)Field(Form, "notifyIcon")).Dispose();
                         Form.Dispose();
                         Application.ExitThread();
                     });

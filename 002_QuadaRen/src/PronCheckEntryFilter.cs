@@ -1,8 +1,9 @@
 /*
  * The check dialog's filter over its word list. An entry passes when its State has a bit in
- * PronStateFilter and, while DictionaryFilter names a dictionary, its correction (if it has one)
- * belongs to that dictionary. Changing either property raises FilterChanged, so the filtered view
- * rebuilds itself; setting the value it already holds raises nothing.
+ * PronStateFilter (a New entry, which the dialog's Add makes, always does) and, while
+ * DictionaryFilter names a dictionary, its correction (if it has one) belongs to that dictionary.
+ * Changing either property raises FilterChanged, so the filtered view rebuilds itself; setting the
+ * value it already holds raises nothing.
  */
 using System;
 using Text2GoLib.Models;
@@ -45,7 +46,7 @@ namespace QuadaRen
 
         public bool isItemValid(PronCheckEntry item)
         {
-            if ((item.State & mPronStateFilter) == 0)
+            if ((item.State & (mPronStateFilter | PronCheckState.New)) == 0)
                 return false;
             return string.IsNullOrEmpty(mDictionaryFilter) || item.Correction == null
                 || item.Correction.ParentCollection == null || item.Correction.ParentCollection.Id == mDictionaryFilter;

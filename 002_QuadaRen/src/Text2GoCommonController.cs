@@ -1200,7 +1200,7 @@ namespace QuadaRen
                 /// </summary>
                 private void onGettingStartedMenuClick( object sender, EventArgs e )
                 {
-                        System.Diagnostics.Process.Start( "File.Getting.Started.URL" );
+                        System.Diagnostics.Process.Start( Text2GoUrls.GettingStartedPage );
                 }
                 private void onRegisterMenuClick( object sender, EventArgs e )
                 {

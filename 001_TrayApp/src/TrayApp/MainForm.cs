@@ -211,6 +211,8 @@ namespace TrayApp
 
                 if (theServer != null)
                     theServer.shutDown();
+
+                notifyIcon.Dispose();
             }
         }
 

@@ -36,7 +36,8 @@ namespace Text2GoLib
     {
         Empty = 0,
         iTunesPlayList = 0x1,
-        Fake = 0x2,
+        // The settings' first-run kind without iTunes: TrackExporter's playlists.
+        Fake = StandardPlayList,
         ASXViaiTunes = 0x4,
         Device = 0x8,
         StandardPlayList = 0x10,
