@@ -182,6 +182,17 @@ namespace Tests
             dict.Name = "Names";
             user.PronunciationServer.UpdatePronEntries(new List<PronEntry> { Entry(dict, "Zaphod", "Zafod") }, None, None, None);
             user.PronunciationServer.UpdateCorrectWordList(new List<string> { "frood" }, new List<string>());
+            TextCleanupRules rules = (TextCleanupRules)user.TextCleanupRuleLibraries.AddNewCollection();
+            rules.Name = "Mine";
+            TextCleanupRule rule = rules.CreateRule();
+            rule.Name = "Towel day";
+            rule.RegExMatch = @"\bTD\b";
+            rule.RegExReplace = "Towel day";
+            rules.AddRule(rule);
+            // As the rule editor saves a rule.
+            user.SaveTransformCollection(rules);
+            user.TextCleanupRuleLibraries.AddChangedRule(rule.Id);
+            user.TextCleanupRuleLibraries.ProcessLoadedTransformCollections();
             updater.SharePronUpdates = true;
             string upload = Path.Combine(uploads, "en", "unconfirmed_tester_1.pronupdate");
             WaitFor(() => File.Exists(upload) && user.DownloadManager.State == PronUpdateManagerState.Idle);
@@ -189,7 +200,8 @@ namespace Tests
             Assert.False(File.Exists(user.PronDictionaryLibraries.GetChangeLogPathname()));
 
             // The administrator's machine, whose login sees the whole server. The contributor is
-            // trusted already; an unknown one's files would be opened in Notepad for review.
+            // trusted already; an unknown one's files, and every cleanup rule file, are opened in
+            // Notepad for review: its stand-in is put on the PATH, as the start command does.
             Environment.SetEnvironmentVariable(FTP.FTPclient.FolderVariable, ftp);
             LanguageTransforms admin = Transforms("admin");
             string shared = Path.Combine(admin.PronDictionaryLibraries.GetLoadPathname(), "Shared", "Contributors.xml");
@@ -198,9 +210,13 @@ namespace Tests
             contributors.Save(shared);
             Assert.Equal("Zaphod waves", admin.PerformTextCleanup(null, null, "Zaphod waves", true));
 
-            admin.PronunciationServer.DownloadAndMergeContributions();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Notepad")) + ":" + path);
+            try { admin.PronunciationServer.DownloadAndMergeContributions(); }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
             Assert.Equal("Zafod waves", admin.PerformTextCleanup(null, null, "Zaphod waves", true));
             Assert.Contains("frood", File.ReadAllLines(admin.PronunciationServer.GetSharedCorrectWordListPathname()));
+            Assert.Contains(admin.TextCleanupRuleLibraries.TransformCollections.OfType<TextCleanupRules>().SelectMany(c => c.Entries), r => r.Id == rule.Id && r.Name == "Towel day");
             Assert.False(File.Exists(upload));
             Assert.Equal(1, Contributors.Load(shared).GetContributorById("unconfirmed_tester_1").PronEntryCount);
         }

@@ -140,7 +140,7 @@ namespace LocalHttpServer {
             outputSource = outputSource.ToLower();
             if (outputSource.EndsWith("favicon.ico")) {
                 //アイコン
-                outputSource = outputSource.Substring(0, outputSource.Length - 11);
+                outputSource = outputSource.Substring(0, outputSource.Length - 10);
                 response.ContentType = "image/x-icon";
                 response.ContentLength64 = this.favoriteIconResource.Length;
                 stream.Write(this.favoriteIconResource, 0, this.favoriteIconResource.Length);

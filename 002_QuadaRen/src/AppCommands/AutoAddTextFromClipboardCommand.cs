@@ -1,5 +1,5 @@
 /*
- * Two descriptors share one command class to switch automatic reading of clipboard text. The On
+ * Two descriptors share one command class to switch automatic adding of clipboard text. The On
  * descriptor builds the command with true and the Off descriptor with false, each with its own
  * text, tooltip and shared property. Executing the command writes that fixed flag to the server.
  * So the On command leaves the feature enabled even if it was already on, instead of toggling it.

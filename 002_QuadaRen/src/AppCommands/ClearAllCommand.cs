@@ -7,8 +7,8 @@ namespace QuadaRen.AppCommands
     {
         public ClearAllCommandInfo()
             : base(AppCommandId.ClearAll
-            , Properties.Resources.ClearAllControl_Load_InitText
             , Properties.Resources.ClearAllControl_Load_InitToolTip
+            , Properties.Resources.ClearAllControl_Load_InitText
             , SharedProperties.ClearAllMenu
             , true)
         { }

@@ -8,8 +8,8 @@ namespace QuadaRen.AppCommands
     {
         public ClearLastCommandInfo()
             : base(AppCommandId.ClearLast
-            , Properties.Resources.ClearLastControl_Load_InitText
             , Properties.Resources.ClearLastControl_Load_InitToolTip
+            , Properties.Resources.ClearLastControl_Load_InitText
             , SharedProperties.ClearLastMenu
             , true)
         { }

@@ -10,6 +10,8 @@ namespace Text2GoLib
         once_a_day,
         twice_a_week,
         once_a_week,
-        monthly
+        monthly,
+        // The settings' default: DownloadManager checks daily, as for once_a_day.
+        Daily
     }
 }

@@ -442,7 +442,7 @@ namespace Text2GoServerLib
         /// PronUpdateFrequency breaks both the default and previously stored values.
         /// </summary>
         [UserScopedSetting()]
-        [DefaultSettingValue("once_a_day")]
+        [DefaultSettingValue("Daily")]
         public Text2GoLib.PronUpdateFrequency CheckForPronUpdates
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

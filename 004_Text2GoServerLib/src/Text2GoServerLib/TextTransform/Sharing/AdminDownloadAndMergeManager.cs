@@ -146,7 +146,7 @@ namespace Text2GoServerLib.TextTransform.Sharing
          PronServer processor = languageTransforms.PronunciationServer;
          string contributionsChangelogfilename = Path.GetFileName(processor.GetCorrectWordChangeListPathname());
 
-         string cleanupChangelogFilename = "Dralanex.Text2Go.Cleanup-Rules.xml";
+         string cleanupChangelogFilename = Path.GetFileName(languageTransforms.TextCleanupRuleLibraries.GetTransformCollectionPathname(new TextCleanupRules() { Name = "Temp" }));
 
          bool attemptToUpdatePassoloOnTriviality = false;
          string destinationFolder = Path.GetDirectoryName(localZipFile);

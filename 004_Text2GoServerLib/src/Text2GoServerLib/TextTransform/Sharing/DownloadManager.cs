@@ -414,7 +414,9 @@ namespace Text2GoServerLib.TextTransform.Sharing {
 						string tempCleanupPathname = Path.Combine( tempPath, cleanupFilename );
 						tempPathnames.Add( tempCleanupPathname );
 						zipFile.AddFile( cleanupFilename );
-						FileUtilities.copyFile( cleanupPathname, tempCleanupPathname );
+						// The saved rules already lie in the temp folder: Mono empties a file copied onto itself.
+						if( cleanupPathname != tempCleanupPathname )
+							FileUtilities.copyFile( cleanupPathname, tempCleanupPathname );
 					}
 
 					if( !string.IsNullOrEmpty( _settingsUpdater.PronUpdateEmailAddress ) )
