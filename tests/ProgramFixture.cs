@@ -12,6 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using trayapp::TrayApp;
@@ -45,6 +46,7 @@ namespace Tests
     public class StartedProgram : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "trayapptests-" + Guid.NewGuid().ToString("N"));
+        readonly string link = "/tmp/trayapptests-bin-" + Guid.NewGuid().ToString("N");
         readonly string[] variables = { "XDG_CONFIG_HOME", "XDG_DATA_HOME", "SPEECHLIB_SPEAKER_FOLDER" };
         readonly string[] oldValues = new string[3];
         readonly Thread thread;
@@ -67,9 +69,12 @@ namespace Tests
             Address = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
             // Mono sets up a new AppDomain like the process's first one, which is the test
-            // runner's: it is told the tests' folder, so the domains made here find the assemblies.
+            // runner's, and drops a private path that holds a dot outside that one's base: it is
+            // told a link to the tests' folder in /tmp, so the domains made here find the
+            // assemblies whatever the folder's path.
+            symlink(AppDomain.CurrentDomain.BaseDirectory, link);
             AppDomain first = (AppDomain)typeof(AppDomain).GetProperty("DefaultDomain", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            first.AppendPrivatePath(AppDomain.CurrentDomain.BaseDirectory);
+            first.AppendPrivatePath(link);
             WriteServerSettings();
             sharedFiles = SharedDataFiles().ToDictionary(f => f, File.ReadAllBytes);
 
@@ -215,6 +220,7 @@ namespace Tests
             {
                 for (int i = 0; i < variables.Length; i++)
                     Environment.SetEnvironmentVariable(variables[i], oldValues[i]);
+                unlink(link);
                 try { Directory.Delete(dir, true); } catch (IOException) { }
                 foreach (string file in SharedDataFiles().Where(f => !sharedFiles.ContainsKey(f)))
                     File.Delete(file);
@@ -225,6 +231,12 @@ namespace Tests
                 }
             }
         }
+
+        [DllImport("libc")]
+        static extern int symlink(string target, string linkPath);
+
+        [DllImport("libc")]
+        static extern int unlink(string path);
 
         string[] SharedDataFiles()
         {
