@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace AnimatedTrayIcon {
@@ -15,6 +16,10 @@ namespace AnimatedTrayIcon {
         private Dictionary<Bitmap, List<KeyValuePair<Icon, int>>> holder = new Dictionary<Bitmap, List<KeyValuePair<Icon, int>>>();
         private List<KeyValuePair<Icon, int>> loadTable;
         private int loadTablePos;
+        private IntPtr hicon = IntPtr.Zero;
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
 
         //コンストラクタ
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -54,6 +59,7 @@ namespace AnimatedTrayIcon {
                 // bitmap および icon の設定はどちらか一方のみをサポートする
                 if (this.icon != null || this.bitmap != value) {
                     this.timer.Stop();
+                    this.icon = null;
                     this.bitmap = value;
                     this.preload();
                     if (this.loadTable != null) {
@@ -64,7 +70,10 @@ namespace AnimatedTrayIcon {
                         this.timer.Start();
                     } else {
                         // アニメーションしない等
-                        this.notifyIcon.Icon = Icon.FromHandle(this.bitmap.GetHicon());
+                        IntPtr oldHicon = this.hicon;
+                        this.hicon = this.bitmap.GetHicon();
+                        this.notifyIcon.Icon = Icon.FromHandle(this.hicon);
+                        if (oldHicon != IntPtr.Zero && Environment.OSVersion.Platform == PlatformID.Win32NT) { DestroyIcon(oldHicon); }
                     }
                 }
             }
