@@ -269,8 +269,8 @@ namespace TrayApp
         }
         
         /// <summary>
-        /// Application.Exit does not end this handler, so the registration and startup checks below
-        /// still run after the message box.
+        /// Application.Exit does not end this handler, so it returns after the message box instead
+        /// of running the registration and startup checks below.
         /// </summary>
         private void onRemoteServerConnectionStateChanged(object sender, System.EventArgs e)
         {
@@ -288,6 +288,7 @@ namespace TrayApp
 
                 MessageBox.Show(message, "Text2Go Services are unavailable");
                 Application.Exit();
+                return;
             }
             // An invalid registration shows the about dialog: OK opens the registration page,
             // Retry opens the registration dialog.
@@ -332,7 +333,8 @@ namespace TrayApp
 
         private void onHotKeysChanged(object sender, EventArgs e)
         {
-            registerHotKeys();
+            if (hotKeyManager != null)
+                registerHotKeys();
         }
 
         /// <summary>
@@ -444,6 +446,7 @@ namespace TrayApp
                     theServer.ConvertCurrentEBookDoc();
                 else
                     theServer.CancelCurrentEBookDoc();
+                 dlg.Dispose();
                  doc = theServer.CurrentEBookDoc;
             }
             showingEditTextDlg = false;
