@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SourceGrid;
 using Text2GoLib;
@@ -51,8 +52,8 @@ namespace QuadaRen
             PronCheckEntrySorter _sorter = new PronCheckEntrySorter() ;
 
             /// <summary>
-            /// The grid is bound to this view, so grid row r shows _fm[r - FixedRows]. SaveChanges
-            /// and the selection helpers walk this view, so only entries passing the filter are
+            /// The grid is bound to this view, so grid row r shows _fm[r - FixedRows]. The
+            /// selection helpers walk this view, so only entries passing the filter are
             /// examined.
             /// </summary>
             FilteredListModel < PronCheckEntry > _fm ;
@@ -143,7 +144,13 @@ namespace QuadaRen
                 InitializeComponent ();
 
                 FormUtilities.FitToScreen ( this );
-                Icon = Icon.FromHandle ( SharedProperties.CheckCurrentMenu.GetHicon () );
+                IntPtr iconHandle = SharedProperties.CheckCurrentMenu.GetHicon () ;
+                using ( Icon borrowedIcon = Icon.FromHandle ( iconHandle ) )
+                {
+                    Icon = (Icon) borrowedIcon.Clone () ;
+                }
+                if ( Environment.OSVersion.Platform == PlatformID.Win32NT )
+                    DestroyIcon ( iconHandle ) ;
 
                 _localServer = localServer ;
                 _langTransforms = localServer.LanguageTransformsForCurrentVoice ;
@@ -186,6 +193,9 @@ namespace QuadaRen
 
                 base.Dispose ( disposing ) ;
             }
+
+            [DllImport ( "user32.dll" )]
+            static extern bool DestroyIcon ( IntPtr hIcon ) ;
 
         #endregion
 
@@ -244,7 +254,8 @@ namespace QuadaRen
                 prnSearchDialog.Size = size ;
 
                 // Modal: this call returns only when the search dialog closes.
-                prnSearchDialog.ShowDialog () ;
+                using ( prnSearchDialog )
+                    prnSearchDialog.ShowDialog () ;
             }
 
             /// <summary>
@@ -1136,10 +1147,10 @@ namespace QuadaRen
                     return;
                 }
 
-                // A null Text is skipped; OnSelectionRangeChanged assigns null to blank mixed
-                // values.
+                // Empty text is skipped while it still shows blanked mixed values;
+                // OnSelectionRangeChanged assigns null, which reads back as empty.
                 string newValue = _cmbMatchVoice.Text;
-                if (newValue == null)
+                if (newValue == null || ( newValue.Length == 0 && ( _sameValueFieldMask & 1 ) != 0 && _selectedEntryIndices.Count > 0 ))
                 {
                     return ;
                 }
@@ -1177,7 +1188,7 @@ namespace QuadaRen
                 }
 
                 string newValue = _cmbVendor.Text;
-                if (newValue == null)
+                if (newValue == null || ( newValue.Length == 0 && ( _sameValueFieldMask & 4 ) != 0 && _selectedEntryIndices.Count > 0 ))
                 {
                     return ;
                 }
@@ -1213,7 +1224,7 @@ namespace QuadaRen
                 }
 
                 string newValue = _cmbLanguageVariant.Text;
-                if (newValue == null)
+                if (newValue == null || ( newValue.Length == 0 && ( _sameValueFieldMask & 2 ) != 0 && _selectedEntryIndices.Count > 0 ))
                 {
                     return ;
                 }
@@ -1354,7 +1365,7 @@ namespace QuadaRen
             }
 
             /// <summary>
-            /// Writes every modified entry visible in the view to the pronunciation server. It
+            /// Writes every modified entry, shown or hidden by the filter, to the pronunciation server. It
             /// first asks once whether updates should be shared, then sorts entries into buckets by
             /// old State and NewState, applies the wrong-pronunciation changes before the
             /// good-pronunciation ones, and finally resets the buttons and recounts.
@@ -1395,8 +1406,8 @@ namespace QuadaRen
 
                     int skippedLockCount = 0 ;
 
-                    // Only entries passing the current filter are examined.
-                    foreach ( PronCheckEntry entry in _fm )
+                    // Every entry is examined, including those the filter hides.
+                    foreach ( PronCheckEntry entry in _lm )
                     {
                         if ( entry.IsModified )
                         {
@@ -1736,9 +1747,10 @@ namespace QuadaRen
             /// </summary>
             void _btnInsert_Click ( object sender, EventArgs e )
             {
-                // An empty word with a count of 0; the returned list index decides the grid row
-                // edited below.
-                int index = _lm.Add ( new PronCheckEntry ( PronCheckState.New, String.Empty, 0 ) ) ;
+                // An empty word with a count of 0; its position in the filtered view decides the
+                // grid row edited below.
+                var newEntry = new PronCheckEntry ( PronCheckState.New, String.Empty, 0 ) ;
+                int index = _lm.Add ( newEntry ) ;
                 if ( ! _grid.Selection.ActivePosition.IsEmpty () )
                 {
                     CellContext cellContext = new CellContext ( _grid, _grid.Selection.ActivePosition ) ;
@@ -1748,7 +1760,18 @@ namespace QuadaRen
                     }
                 }
 
-                // FixedRows is added to turn the list index into a grid row, in the word column.
+                // The entry's view index is found, since the filter may hide earlier rows; a hidden
+                // entry has no row to edit.
+                for ( index = _fm.Count - 1; index >= 0 && ! ReferenceEquals ( _fm[ index ], newEntry ); --index )
+                {
+                }
+
+                if ( index < 0 )
+                {
+                    return ;
+                }
+
+                // FixedRows is added to turn the view index into a grid row, in the word column.
                 var newContext = new CellContext ( _grid, new Position ( _grid.FixedRows + index, _grid.FixedColumns ) ) ;
                 newContext.StartEdit ();
             }
@@ -1985,8 +2008,8 @@ namespace QuadaRen
                     // The search is started and then a modal progress dialog blocks until it is
                     // done, so the list read below is the finished one.
                     PronunciationServer.FindCompoundWords () ;
-                    var progressDialog = new ShowProgressDlg ( PronunciationServer ) ;
-                    progressDialog.ShowDialog () ;
+                    using ( var progressDialog = new ShowProgressDlg ( PronunciationServer ) )
+                        progressDialog.ShowDialog () ;
 
                     List < KeyValuePair < string, int > > compoundWordList = PronunciationServer.CompoundWords ;
 
