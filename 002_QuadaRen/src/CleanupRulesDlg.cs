@@ -44,11 +44,18 @@ namespace QuadaRen
             InitializeComponent();
         }
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         public CleanupRulesDlg(Text2GoLocalServer localServer)
         {
             InitializeComponent();
             FormUtilities.FitToScreen(this);
-            Icon = Icon.FromHandle(SharedProperties.EditCleanupRulesMenu.GetHicon());
+            IntPtr hIcon = SharedProperties.EditCleanupRulesMenu.GetHicon();
+            using (Icon tmpIcon = Icon.FromHandle(hIcon))
+                Icon = (Icon)tmpIcon.Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(hIcon);
 
             m_LocalServer = localServer;
             // Everything this dialog shows and saves belongs to the transforms of the voice that
@@ -65,7 +72,7 @@ namespace QuadaRen
             m_TextCleanupRuleOptionsBeingModified = new List<TextCleanupRuleOption>(m_LanguageTransforms.TextRuleLibrarySettings.IndividualTextCleanupRuleOption);
 
             // The language name is appended to the title only for non-English voices.
-            Text = string.Format("Select the cleanup rules that will be automatically applied to voice text{0}", m_LanguageTransforms.IsEnglish ? string.Empty : "       (" + m_LanguageTransforms.LanguageName);
+            Text = string.Format("Select the cleanup rules that will be automatically applied to voice text{0}", m_LanguageTransforms.IsEnglish ? string.Empty : "       (" + m_LanguageTransforms.LanguageName + ")");
         }
 
         void CleanupRulesDlg_Load(object sender, EventArgs e)
@@ -228,16 +235,16 @@ namespace QuadaRen
         {
             m_LanguageTransforms.TextRuleLibrarySettings.TextCleanupRulesOptions = textTransformCtrl1.CollectionOptions;
 
-            // Only rules whose box is cleared are recorded, as Disabled; GetItemChecked is true
-            // for indeterminate boxes too, so ticked and indeterminate rules get no entry and show
-            // as ticked on the next load.
+            // Rules whose box is cleared are recorded as Disabled and indeterminate ones as
+            // Ignore; ticked rules get no entry and show as ticked on the next load.
             List<TextCleanupRuleOption> individuals = new List<TextCleanupRuleOption>();
             for (int i = 0; i < listBox.Items.Count; ++i)
             {
-                if (!listBox.GetItemChecked(i))
+                CheckState itemState = listBox.GetItemCheckState(i);
+                if (itemState != CheckState.Checked)
                 {
                     TextCleanupRule rule = (listBox.Items[i] as TextCleanupRule);
-                    individuals.Add(new TextCleanupRuleOption(rule.Name, rule.Id, TextCleanupRuleState.Disabled));
+                    individuals.Add(new TextCleanupRuleOption(rule.Name, rule.Id, itemState == CheckState.Unchecked ? TextCleanupRuleState.Disabled : TextCleanupRuleState.Ignore));
                 }
             }
             m_LanguageTransforms.TextRuleLibrarySettings.IndividualTextCleanupRuleOption = individuals;
@@ -277,8 +284,8 @@ namespace QuadaRen
             string userLibId = m_LanguageTransforms.TextRuleLibrarySettings.DefaultUserRuleLibraryId;
             TextCleanupRules collection = (TextCleanupRules)m_LanguageTransforms.TextCleanupRuleLibraries.EnsureDefaultUserCollectionExists(userLibId);
             TextCleanupRule rule = collection.CreateRule();
-            EditCleanupRuleDlg dlg = new EditCleanupRuleDlg(m_LocalServer, (Bitmap)ButtonEdit.Image, rule);
-            dlg.ShowDialog();
+            using (EditCleanupRuleDlg dlg = new EditCleanupRuleDlg(m_LocalServer, (Bitmap)ButtonEdit.Image, rule))
+                dlg.ShowDialog();
             // The editor may have moved the rule to another library; that library becomes the new
             // default and is saved at once.
             if (userLibId != rule.ParentCollection.Id)
@@ -303,8 +310,8 @@ namespace QuadaRen
         /// </summary>
         private void onEdit(object sender, EventArgs e)
         {
-            EditCleanupRuleDlg dlg = new EditCleanupRuleDlg(m_LocalServer, (Bitmap)ButtonEdit.Image, (listBox.SelectedItem as TextCleanupRule));
-            dlg.ShowDialog();
+            using (EditCleanupRuleDlg dlg = new EditCleanupRuleDlg(m_LocalServer, (Bitmap)ButtonEdit.Image, (listBox.SelectedItem as TextCleanupRule)))
+                dlg.ShowDialog();
             RefreshList(); // this will pick up the new name, if the user hit OK
         }
 
