@@ -6,6 +6,7 @@
  * saving and reconfiguring only when something changed.
  */
 using System;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Text2GoServerLib.TextTransform;
@@ -26,6 +27,9 @@ namespace QuadaRen
         private Button btnCancel;
         private Button btnOkay;
         private TextTransformCtrl transformCtrl;
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
 		
 		/// <summary>
 		/// This constructor is needed for designer support.
@@ -41,7 +45,11 @@ namespace QuadaRen
             FormUtilities.FitToScreen(this);
 
 			// use icon from the edit dictionaries menu item
-            Icon = System.Drawing.Icon.FromHandle(SharedProperties.EditDictionariesMenu.GetHicon());
+            IntPtr hIcon = SharedProperties.EditDictionariesMenu.GetHicon();
+            using (System.Drawing.Icon tmpIcon = System.Drawing.Icon.FromHandle(hIcon))
+                Icon = (System.Drawing.Icon)tmpIcon.Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(hIcon);
 			
 			this.localServerWithTransformsForCurrentVoice = localServer;
 			// Read once here; every later read, and the save in ButtonOkayClick, goes through this
@@ -73,9 +81,9 @@ namespace QuadaRen
             if (xtCol == null)
                 return;
 
-            CheckPronunciationDlg dlgPron = new CheckPronunciationDlg(this.localServerWithTransformsForCurrentVoice,
-                new System.Collections.Generic.List<Text2GoDoc>(), PronCheckState.SelectedTextOnly, xtCol.Id);
-            dlgPron.ShowDialog();
+            using (CheckPronunciationDlg dlgPron = new CheckPronunciationDlg(this.localServerWithTransformsForCurrentVoice,
+                new System.Collections.Generic.List<Text2GoDoc>(), PronCheckState.SelectedTextOnly, xtCol.Id))
+                dlgPron.ShowDialog();
 
             // refresh details for this dictionary
             this.transformCtrl.DisplayCollectionDetails(xtCol);
