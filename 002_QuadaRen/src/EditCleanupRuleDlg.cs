@@ -40,7 +40,11 @@ namespace QuadaRen
             // dialog opens; both the folder list and saving use them.
             m_transforms = localServer.LanguageTransformsForCurrentVoice;
             // The caption icon is made from the bitmap passed in, through a native icon handle.
-            Icon = System.Drawing.Icon.FromHandle(imageForCaption.GetHicon());
+            System.IntPtr hCaptionIcon = imageForCaption.GetHicon();
+            using (System.Drawing.Icon captionIcon = System.Drawing.Icon.FromHandle(hCaptionIcon))
+                Icon = (System.Drawing.Icon)captionIcon.Clone();
+            if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
+                DestroyIcon(hCaptionIcon);
             m_ctfm = rule;
 
             // set initial width - do not use "Width = cSmallerWidth" cause Setting the width in the 
@@ -53,6 +57,9 @@ namespace QuadaRen
             // reference to this form after it closes.
             m_localServer.IsSpeakingChanged += new System.EventHandler(this.isSpeakingChanged_listener);
         }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(System.IntPtr hIcon);
 
         protected override void Dispose(bool disposing)
         {
@@ -170,8 +177,8 @@ namespace QuadaRen
         /// </summary>
         private void listener_RegExChanged(System.Object sender, System.EventArgs e)
         {
-            isModifiedListener();
             refreshSampleListener();
+            isModifiedListener();
         }
 
         private void refreshSampleListener()
@@ -344,10 +351,12 @@ namespace QuadaRen
         private void accept_Click(object sender, System.EventArgs e)
         {
             // The dialog closes only after a successful save; a failed save keeps it open with the
-            // edits in place.
+            // edits in place. The button carries no result, as Mono starts closing a modal form
+            // when a button with a result is clicked, before this handler runs.
             if (!saveRule())
                 return;
 
+            DialogResult = System.Windows.Forms.DialogResult.OK;
             Close();
         }
 
@@ -813,7 +822,7 @@ namespace QuadaRen
             // btnAccept
             // 
             this.btnAccept.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
-            this.btnAccept.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.btnAccept.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnAccept.Location = new System.Drawing.Point(189, 488);
             this.btnAccept.Name = "btnAccept";
             this.btnAccept.Size = new System.Drawing.Size(75, 25);
