@@ -10,6 +10,7 @@ using System;
 using System.Windows.Forms;
 using Text2GoServerLib.TextTransform;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using Text2GoLib;
 using Text2GoServerLib;
 
@@ -65,10 +66,17 @@ namespace QuadaRen
 			InitializeComponent();
 			FormUtilities.FitToScreen(this);
 
-			this.Icon = Icon.FromHandle(imageForCaption.GetHicon());
+			IntPtr hIcon = imageForCaption.GetHicon();
+			using (Icon tempIcon = Icon.FromHandle(hIcon))
+				this.Icon = (Icon)tempIcon.Clone();
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				DestroyIcon(hIcon);
 			this._language = transformCollection.Library.Language;
 			this._tfCollection = transformCollection;
 		}
+
+		[DllImport("user32.dll", SetLastError = true)]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 
 		private void EditTransformCollectionDlg_Load(object sender, EventArgs e)
 		{
