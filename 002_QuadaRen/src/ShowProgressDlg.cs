@@ -48,7 +48,9 @@ namespace QuadaRen
         {
             // call the local handler (OnPronServerStateChangedFn) 
             // inside this application's main thead 
-            this.BeginInvoke(m_stateChangedDelegate);
+            // Before the handle exists, OnLoad reads the current state instead.
+            if (this.IsHandleCreated)
+                this.BeginInvoke(m_stateChangedDelegate);
         }
 
         /// <summary>
