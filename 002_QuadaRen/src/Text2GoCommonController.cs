@@ -890,7 +890,7 @@ namespace QuadaRen
                 /// <summary>
                 /// Decides whether the playlist submenu can be kept as it is. Counts must match
                 /// first: 3 menu items against 4 playlists returns false at once. The entries are
-                /// then walked in step, and any non-separator position whose menu item Name differs
+                /// then walked in step, and any non-separator position whose menu item Text differs
                 /// from the playlist Name returns false. Separator positions are not compared, and
                 /// plIndex always equals i.
                 /// </summary>
@@ -900,7 +900,7 @@ namespace QuadaRen
                                 return false;
                         for ( int i = 0, plIndex = 0; i < menuItems.Count; i++ )
                         {
-                                if ( (playlists[plIndex].Type != PlayListType.Text2GoSeparator) && (menuItems[i].Name != playlists[plIndex].Name) )
+                                if ( (playlists[plIndex].Type != PlayListType.Text2GoSeparator) && (menuItems[i].Text != playlists[plIndex].Name) )
                                         return false;
                                 plIndex++;
                         }
@@ -909,7 +909,8 @@ namespace QuadaRen
                 /// <summary>
                 /// Runs each time the submenu opens. It fetches the playlist list from the server
                 /// and rebuilds only when menuItemsMatchPlayLists reports a difference; otherwise
-                /// the existing entries and their check marks stay.
+                /// the existing entries stay. The check marks are set anew each time, as clicking the
+                /// current list unchecks its entry and the server reports no change.
                 /// </summary>
                 private void onPlayListMenuDropDownOpening( object sender, EventArgs e )
                 {
@@ -950,8 +951,8 @@ namespace QuadaRen
                                 }
                                 _PlayListMenu.DropDownItems.Clear();
                                 _PlayListMenu.DropDownItems.AddRange( menuItems.ToArray() );
-                                updatePlayListMenuItemSelection();
                         }
+                        updatePlayListMenuItemSelection();
                 }
                 /// <summary>
                 /// The PlayList stored in Tag during the rebuild is handed to the server.
@@ -973,12 +974,14 @@ namespace QuadaRen
                         ToolStripMenuItem item = sender as ToolStripMenuItem;
                         PlayList pl = item.Tag as PlayList;
 			PlayListType listType = pl.Type & (PlayListType.TextOnlyListMask | PlayListType.AudioOnlyListMask);
-                        NewPlayListDlg dlg = new NewPlayListDlg( listType );
-                        if ( dlg.ShowDialog() == DialogResult.OK )
+                        using ( NewPlayListDlg dlg = new NewPlayListDlg( listType ) )
                         {
-                                PlayList newPlayList = _server.createNewPlayList( new PlayList( dlg.PlayListName, listType ) );
-				if (newPlayList != null)
-					_server.CurrentPlayListName = newPlayList;
+                                if ( dlg.ShowDialog() == DialogResult.OK )
+                                {
+                                        PlayList newPlayList = _server.createNewPlayList( new PlayList( dlg.PlayListName, listType ) );
+                                        if (newPlayList != null)
+                                                _server.CurrentPlayListName = newPlayList;
+                                }
                         }
                 }
                 /// <summary>
