@@ -397,6 +397,18 @@ namespace QuadaRen
 		/// <param name="disposing">True to dispose of any managed resources.</param>
 		protected override void Dispose(bool disposing)
 		{
+			// Detaches from the remote model so no notification reaches a disposed control.
+			if (disposing && document != null)
+			{
+				try
+				{
+					document.removeListeners(onRemoteItemsInserted, onRemoteItemsRemoved, onRemoteItemsChanged);
+				}
+				catch (System.Runtime.Remoting.RemotingException)
+				{
+				}
+				document = null;
+			}
 			// Disposes the container, and with it imageList1, only on explicit disposal.
 			if (disposing && (components != null))
 				components.Dispose();
