@@ -444,8 +444,8 @@ namespace QuadaRen
             bool deserialized = deserializeDocument(docToViewEdit);
             if (!deserialized) return deserialized;
 
-            EditDocumentDlg EditDocumentDlg = new EditDocumentDlg(this, docToViewEdit, false);
-            EditDocumentDlg.ShowDialog();
+            using (EditDocumentDlg EditDocumentDlg = new EditDocumentDlg(this, docToViewEdit, false))
+                EditDocumentDlg.ShowDialog();
             return true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -593,6 +593,7 @@ namespace QuadaRen
                     }
 
                     mCurrentDialogName = string.Empty;
+                    mTextGoDialog.Dispose();
                     mTextGoDialog = null;
 
                 }
@@ -708,8 +709,7 @@ namespace QuadaRen
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void OpenUrl()
         {
-            OpenURLDlg dlg = new OpenURLDlg();
-
+            using (OpenURLDlg dlg = new OpenURLDlg())
             if (dlg.ShowDialog() == DialogResult.OK)
                 LoadFile(dlg.Url);
         }
@@ -1196,7 +1196,7 @@ namespace QuadaRen
         [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
         private static void unregisterChannel(bool isRequiredFirst)
         {
-            if (isRequiredFirst || mThreadClientMappings.Count == 0 && sIpcClientChannel != null)
+            if ((isRequiredFirst || mThreadClientMappings.Count == 0) && sIpcClientChannel != null)
             {
                 ChannelServices.UnregisterChannel(sIpcClientChannel);
                 sIpcClientChannel.StopListening(null); //Disconnect sink
