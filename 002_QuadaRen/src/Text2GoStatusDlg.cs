@@ -46,6 +46,9 @@ namespace QuadaRen
         /// </summary>
         private int mDocListInUse = -1;
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>
         /// Displays the current status of Text2Go queued, completed, and canceled voicings and
         /// voice conversions.
@@ -61,7 +64,11 @@ namespace QuadaRen
             // Fit status dialog within the user's screen
             FormUtilities.FitToScreen(this);
             // Icon 
-            this.Icon = System.Drawing.Icon.FromHandle(Properties.Resources.t2gIconBlue.GetHicon());
+            IntPtr hIcon = Properties.Resources.t2gIconBlue.GetHicon();
+            using (System.Drawing.Icon tmpIcon = System.Drawing.Icon.FromHandle(hIcon))
+                this.Icon = (System.Drawing.Icon)tmpIcon.Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(hIcon);
             // Local server
             mLocalServer = localServer;
             // Init selected tab page
@@ -285,9 +292,9 @@ namespace QuadaRen
             // checked.
             if (mLocalServer.SettingsUpdater.CheckPronBeforeConvert)
             {
-                CheckPronunciationDlg pronCheckDlg = new CheckPronunciationDlg(mLocalServer,
-                    selectedDocs, PronCheckState.all, null);
-                pronCheckDlg.ShowDialog();
+                using (CheckPronunciationDlg pronCheckDlg = new CheckPronunciationDlg(mLocalServer,
+                    selectedDocs, PronCheckState.all, null))
+                    pronCheckDlg.ShowDialog();
             }
             // Each selected document is queued with its own call, in selection order.
             foreach (Text2GoDoc selectedDoc in selectedDocs)
@@ -415,9 +422,9 @@ namespace QuadaRen
             List<Text2GoDoc> selectedDocs = mDocListView[mDocListInUse].SelectionModel.GetCompleteSelection();
             // This opens the same dialog as the pre-check in btnConvert_Click, with
             // PronCheckState.all, but no conversion follows.
-            CheckPronunciationDlg pronCheckDlg = new CheckPronunciationDlg(mLocalServer,
-                selectedDocs, PronCheckState.all, null);
-            pronCheckDlg.ShowDialog();
+            using (CheckPronunciationDlg pronCheckDlg = new CheckPronunciationDlg(mLocalServer,
+                selectedDocs, PronCheckState.all, null))
+                pronCheckDlg.ShowDialog();
         }
     } // END class Text2GoStatusDlg
 
