@@ -809,8 +809,8 @@ namespace QuadaRen
 			var tmpCol = SelectedCollection;
 			if ((tmpCol == null) || !tmpCol.IsEditable)
 				return;
-			var dlg = new EditTransformCollectionDlg((Bitmap)ButtonEditDetails.Image, tmpCol);
-			dlg.ShowDialog();
+			using (var dlg = new EditTransformCollectionDlg((Bitmap)ButtonEditDetails.Image, tmpCol))
+				dlg.ShowDialog();
 			checkListBoxCollections.Invalidate();
 			DisplayCollectionDetails(tmpCol);
 		}
@@ -822,8 +822,8 @@ namespace QuadaRen
 			//open new form
 			var tmpNewCollection = transformLibrary.AddNewCollection();
 			tmpNewCollection.IsModified = true;
-			var dlg = new EditTransformCollectionDlg((Bitmap)ButtonAdd.Image, tmpNewCollection);
-			dlg.ShowDialog();
+			using (var dlg = new EditTransformCollectionDlg((Bitmap)ButtonAdd.Image, tmpNewCollection))
+				dlg.ShowDialog();
 
 			if (tmpNewCollection.LastUpdate.Ticks == 0)
 			{
