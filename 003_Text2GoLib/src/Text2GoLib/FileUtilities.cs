@@ -282,8 +282,8 @@ namespace Text2GoLib
             String numberedFilename;
             while (File.Exists(pathname))
             {
-                numberedFilename = String.Format("{0} ({1})", rootname, number++);
-                pathname = Path.Combine(directory, Path.ChangeExtension(numberedFilename, extension));
+                numberedFilename = String.Format("{0} ({1}){2}", rootname, number++, extension);
+                pathname = Path.Combine(directory, numberedFilename);
             }
             return pathname;
         }
@@ -331,23 +331,41 @@ namespace Text2GoLib
         }
 
         /// <summary>
-        /// The existing destination is deleted first because File.Move on this framework refuses to
-        /// replace a file. Any failure is logged and returns false.
+        /// The existing destination is set aside first, and removed once the move succeeds, because
+        /// File.Move on this framework refuses to replace a file. Any failure is logged and returns false.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool moveFile(String sourceFilename, String destFilename)
         {
+            String backupFilename = null;
             try
             {
                 if (File.Exists(destFilename))
                 {
-                    File.Delete(destFilename);
+                    String uniqueFilename = GetUniqueFilename(destFilename);
+                    File.Move(destFilename, uniqueFilename);
+                    backupFilename = uniqueFilename;
                 }
                 File.Move(sourceFilename, destFilename);
+                if (backupFilename != null)
+                {
+                    deleteFile(backupFilename);
+                }
                 return true;
             }
             catch (Exception ex)
             {
+                if (backupFilename != null && !File.Exists(destFilename))
+                {
+                    try
+                    {
+                        File.Move(backupFilename, destFilename);
+                    }
+                    catch (Exception restoreEx)
+                    {
+                        EventLogUtilities.logException(EventLogSource.Text2Go, restoreEx);
+                    }
+                }
                 EventLogUtilities.logException(EventLogSource.Text2Go, ex);
                 return false;
             }
