@@ -235,7 +235,7 @@ namespace Text2GoLib.Models
             while (listOfItems.Count > 0)
             {
                 // Find the item in our list
-                int firstIndex = _items.BinarySearch(listOfItems[0], _sortPredicate);
+                int firstIndex = FindExactIndex(listOfItems[0]);
                 if (firstIndex < 0)
                 {
                     // Item does not exist in our list, remove it from the 'to remove' list and continue
@@ -249,7 +249,7 @@ namespace Text2GoLib.Models
                     int itemsAtIndex;
                     for (itemsAtIndex = 1; itemsAtIndex < listOfItems.Count &&
                                            firstIndex + itemsAtIndex < _items.Count; itemsAtIndex++)
-                        if (_sortPredicate.Compare(listOfItems[itemsAtIndex], _items[firstIndex + itemsAtIndex]) != 0)
+                        if (!EqualityComparer<T>.Default.Equals(listOfItems[itemsAtIndex], _items[firstIndex + itemsAtIndex]))
                             break;
 
                     // Remove the items
@@ -415,6 +415,16 @@ namespace Text2GoLib.Models
             return indices;
         }
 
+        private int FindExactIndex(T item)
+        {
+            int index = _items.BinarySearch(item, _sortPredicate);
+            if (index < 0) return -1;
+            while (index > 0 && _sortPredicate.Compare(_items[index - 1], item) == 0) index--;
+            for (; index < _items.Count && _sortPredicate.Compare(_items[index], item) == 0; index++)
+                if (EqualityComparer<T>.Default.Equals(_items[index], item)) return index;
+            return -1;
+        }
+
         #endregion
 
         #region IList members
@@ -452,7 +462,7 @@ namespace Text2GoLib.Models
 
         public int IndexOf(object value)
         {
-            int index = _items.BinarySearch((T) value, _sortPredicate);
+            int index = FindExactIndex((T) value);
             if (index < 0) return -1;
 
             return index;
