@@ -108,6 +108,8 @@ namespace Text2GoLib.Models
 		private SortedListModel<T> pSourceList;
 		// Map of this projection's indicices to the source list's indicies.
 		private List<int> mSourceItemIndex = new List<int>();
+		// False while removing view entries for items that stay in the source.
+		private bool mSourceShrinks = true;
 		/// <summary>
 		/// Backing delegates for the explicit event accessors below; each Notify method checks its
 		/// delegate for null before raising.
@@ -536,7 +538,12 @@ namespace Text2GoLib.Models
 
 			// Removals run before insertions, so the insert step searches a map that no longer
 			// holds the dropped entries.
-			if (itemsToRemoveSourceIndices.Count > 0) HandleRemove(itemsToRemove, itemsToRemoveSourceIndices);
+			if (itemsToRemoveSourceIndices.Count > 0)
+			{
+				this.mSourceShrinks = false;
+				try { HandleRemove(itemsToRemove, itemsToRemoveSourceIndices); }
+				finally { this.mSourceShrinks = true; }
+			}
 			if (itemsToInsertSourceIndices.Count > 0) InsertVisibleItems(itemsToInsertSourceIndices);
 		}
 
@@ -609,7 +616,7 @@ namespace Text2GoLib.Models
 
 				// Shift the following source item's index. 
 				for (; j < this.mSourceItemIndex.Count && (
-						i == indices.Count || this.mSourceItemIndex[j] < indices[i]); )
+						i == indices.Count || this.mSourceItemIndex[j] + sourceOffset < indices[i]); )
 				{
 					// Entries are shifted until one reaches the next inserted position, so the
 					// inner loop above can count that insert first.
@@ -703,12 +710,15 @@ namespace Text2GoLib.Models
 		{
 			List<int> removedProjectionIndices = new List<int>();
 			List<T> removedVisibleListItems = new List<T>();
+			// The positions are those before the removal, while the map is shifted as each item is
+			// handled, so each position is lowered by the source items already handled.
+			int removedSoFar = 0;
 
 			for (int i = 0; i < sourceItemToRemoveIndices.Count; i++)
 			{
 				// A negative result means this item was filtered out, so it has nothing to remove
 				// or report.
-				int projIndex = this.mSourceItemIndex.BinarySearch(sourceItemToRemoveIndices[i]);
+				int projIndex = this.mSourceItemIndex.BinarySearch(sourceItemToRemoveIndices[i] - removedSoFar);
 
 				// One of the items that has been removed is visibile.
 				if (projIndex >= 0)
@@ -722,7 +732,7 @@ namespace Text2GoLib.Models
 					// and 1; the map then becomes [4].
 					for (; i < sourceItemToRemoveIndices.Count - 1 &&
 							j < this.mSourceItemIndex.Count - 1 &&
-							sourceItemToRemoveIndices[i + 1] == this.mSourceItemIndex[j + 1];
+							sourceItemToRemoveIndices[i + 1] - removedSoFar == this.mSourceItemIndex[j + 1];
 							)
 					{
 						i++;
@@ -738,15 +748,27 @@ namespace Text2GoLib.Models
 						this.mSourceItemIndex.RemoveAt(projIndex);
 
 					// Shift all the following indicies past the items that were removed.
-					for (int k = projIndex; k < this.mSourceItemIndex.Count; k++)
+					if (this.mSourceShrinks)
 					{
-						this.mSourceItemIndex[k] -= count;
+						for (int k = projIndex; k < this.mSourceItemIndex.Count; k++)
+						{
+							this.mSourceItemIndex[k] -= count;
+						}
+						removedSoFar += count;
 					}
 					// Each event is raised after its run is cut out, so the view positions of a
 					// later run refer to the list with earlier runs already removed.
 					this.NotifyItemsRemoved(removedProjectionIndices, removedVisibleListItems);
 					removedProjectionIndices.Clear();
 					removedVisibleListItems.Clear();
+				}
+				else if (this.mSourceShrinks)
+				{
+					for (int k = ~projIndex; k < this.mSourceItemIndex.Count; k++)
+					{
+						this.mSourceItemIndex[k] -= 1;
+					}
+					removedSoFar++;
 				}
 			}
 		}
@@ -807,7 +829,7 @@ namespace Text2GoLib.Models
 					if (isProjected)
 					{
 						removedItems.Add(this.pSourceList[j]);
-						indicesToRemove.Add(i);
+						indicesToRemove.Add(i - insertedItems.Count);
 						// The decrement cancels the increment below, so the cursor stays on the
 						// entry that slid into this slot.
 						mSourceItemIndex.RemoveAt(i--);
