@@ -60,6 +60,7 @@ namespace Text2GoLib.Models
             {
                 return;
             }
+            List<T> previousItemList = new List<T>(this.selectedItemList);
             this.selectedItemList.Clear();
             this.selectedItemList.AddRange(selectedItems);
 
@@ -69,7 +70,10 @@ namespace Text2GoLib.Models
 			    this.selectedItemList.RemoveRange(1, this.selectedItemList.Count - 1);
             }
 
-            this.onSelectionChanged();
+            if (!this.isSelectionEqual(previousItemList))
+            {
+                this.onSelectionChanged();
+            }
         }
 
         /// <summary>
@@ -118,7 +122,7 @@ namespace Text2GoLib.Models
                 return;
             }
             bool changed = false;
-            foreach (T selectedItem in items)
+            foreach (T selectedItem in items.ToArray())
             {
                 if (this.selectedItemList.Remove(selectedItem))
                 {
@@ -250,8 +254,8 @@ namespace Text2GoLib.Models
         }
 
        /// <summary>
-       /// Compares the counts first, then checks each given item with Contains, so order does not
-       /// matter: [B, A] equals a selection of [A, B].
+       /// Compares the counts first, then removes each given item from a copy of the selection, so
+       /// order does not matter: [B, A] equals a selection of [A, B].
        /// </summary>
        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private bool isSelectionEqual(List<T> selectedItemList)
@@ -260,9 +264,10 @@ namespace Text2GoLib.Models
 			{
 				return false;
 			}
+			List<T> remainingItemList = new List<T>(this.selectedItemList);
 			foreach (T item in selectedItemList)
 			{
-				if (!this.selectedItemList.Contains(item))
+				if (!remainingItemList.Remove(item))
 				{
 					return false;
 				}
