@@ -414,6 +414,17 @@ namespace Text2GoLib.Models {
 		#endregion
 
 		#region Updating of lists.
+		private int FindExactIndex(T item, int index)
+		{
+			for (int i = index; i >= 0 && this.predicate.Compare(item, this.list[i]) == 0; i--) {
+				if (EqualityComparer<T>.Default.Equals(item, this.list[i])) return i;
+			}
+			for (int i = index + 1; i < this.list.Count && this.predicate.Compare(item, this.list[i]) == 0; i++) {
+				if (EqualityComparer<T>.Default.Equals(item, this.list[i])) return i;
+			}
+			return index;
+		}
+
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private List<T> ToList(List<int> indices) 
 		{
@@ -439,6 +450,7 @@ namespace Text2GoLib.Models {
 			while (removedItems.Count > 0) {
 				// Find location of the items in our list.
 				int index = this.list.BinarySearch(removedItems[0], this.predicate);
+				if (index >= 0) index = this.FindExactIndex(removedItems[0], index);
 				// An item that the predicate cannot find is dropped without raising an event.
 				if (index < 0) {
 					// Not in our list.
@@ -453,7 +465,8 @@ namespace Text2GoLib.Models {
 					// removeCount 2, so one event reports indices [1, 2].
 					for (removeCount = 1; removeCount < removedItems.Count && index + removeCount < this.list.Count; removeCount++) {
 						// Check if it is a real match.
-						if (this.predicate.Compare(removedItems[removeCount], this.list[index + removeCount]) != 0) {
+						if (this.predicate.Compare(removedItems[removeCount], this.list[index + removeCount]) != 0
+							|| !EqualityComparer<T>.Default.Equals(removedItems[removeCount], this.list[index + removeCount])) {
 							break;
 						}
 					}
