@@ -22,7 +22,7 @@ namespace Text2GoLib
                 {
                     // Counts as installed only when the player's key exists and has a Path value;
                     // any registry error is logged and read as not installed.
-                    RegistryKey local_machine_registry_key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Apple Computer, Inc.\iTunes");
+                    using (RegistryKey local_machine_registry_key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Apple Computer, Inc.\iTunes"))
                     if (local_machine_registry_key != null && local_machine_registry_key.GetValue("Path") != null)
                         return true;
                 }
@@ -87,7 +87,7 @@ namespace Text2GoLib
             // the caller asked for.
             if (key == null)
             {
-                Registry.CurrentUser.CreateSubKey(@"Software\MelteVio\Text2Go");
+                using (Registry.CurrentUser.CreateSubKey(@"Software\MelteVio\Text2Go")) { }
                 key = Registry.CurrentUser.OpenSubKey(@"Software\MelteVio\Text2Go", writable);
             }
             return key;
@@ -100,7 +100,7 @@ namespace Text2GoLib
 
 		public static string getText2GoLocalMachineRegistryString(string valueName)
 		{
-			RegistryKey registryKey = getText2GoLocalMachineRegistryKey();
+			using (RegistryKey registryKey = getText2GoLocalMachineRegistryKey())
 			if (registryKey != null)
 			{
 				// A value of another kind, such as a DWORD, fails the as-cast and reads as empty,
@@ -115,7 +115,7 @@ namespace Text2GoLib
 
 		public static int getText2GoLocalMachineRegistryInt(string valueName, int defaultValue)
 		{
-			RegistryKey registryKey = getText2GoLocalMachineRegistryKey();
+			using (RegistryKey registryKey = getText2GoLocalMachineRegistryKey())
 			if (registryKey != null)
 			{
 				// The default covers a missing value; a present value must be a DWORD, since it is
@@ -129,7 +129,7 @@ namespace Text2GoLib
 
         public static string getText2GoCurrentUserRegistryString(string valueName)
         {
-            RegistryKey registryKey = getReadOnlyText2GoCurrentUserRegistryKey();
+            using (RegistryKey registryKey = getReadOnlyText2GoCurrentUserRegistryKey())
             if (registryKey != null)
             {
                 string retVal = registryKey.GetValue(valueName) as string;
@@ -142,7 +142,7 @@ namespace Text2GoLib
 
         public static int getText2GoCurrentUserRegistryInt(string valueName, int defaultValue)
         {
-            RegistryKey registryKey = getReadOnlyText2GoCurrentUserRegistryKey();
+            using (RegistryKey registryKey = getReadOnlyText2GoCurrentUserRegistryKey())
             if (registryKey != null)
             {
                 int retVal = (int)registryKey.GetValue(valueName, defaultValue);
@@ -154,7 +154,7 @@ namespace Text2GoLib
 
         public static bool setText2GoCurrentUserRegistryInt(string valueName, int value)
         {
-            RegistryKey registryKey = getWriteableText2GoCurrentUserRegistryKey();
+            using (RegistryKey registryKey = getWriteableText2GoCurrentUserRegistryKey())
             if (registryKey != null)
             {
                 // Writes a 32-bit DWORD, replacing any existing value of that name.
