@@ -3,7 +3,8 @@
  * packed MS-DOS date/time values and DateTime, which is what zip readers need. It also declares
  * the exception types those readers throw. FindSignature calls ReadInt to check each candidate, so
  * a short read there surfaces as BadReadException. Both methods move the stream position, and
- * callers rely on where it ends up. The two date helpers undo each other for in-range values.
+ * callers rely on where it ends up. The two date helpers undo each other for in-range values with
+ * even seconds.
  */
 using System;
 using System.IO;
@@ -97,7 +98,7 @@ namespace ZipSupport {
       int day=(packedDate & 0x001F);
       int hour= (packedTime & 0xF800)>>11;
       int minute= (packedTime & 0x07E0)>>5;
-      int second=(packedTime & 0x001F);
+      int second=(packedTime & 0x001F)*2;
 
       // This value is kept when the fields do not form a valid date (month 0, for example). In
       // that case the decoded fields are printed to the console and the current time is returned.
@@ -116,13 +117,13 @@ namespace ZipSupport {
 
     /// <summary>
     /// The date packs the day in bits 0-4, the month in 5-8 and the years since 1980 in 9-15. The
-    /// time packs the second in 0-4, the minute in 5-10 and the hour in 11-15. For example,
-    /// 2000-03-15 12:30:10 gives the date 15|96|10240 = 10351 and the time 10|960|24576 = 25546.
+    /// time packs the second divided by two in 0-4, the minute in 5-10 and the hour in 11-15. For example,
+    /// 2000-03-15 12:30:10 gives the date 15|96|10240 = 10351 and the time 5|960|24576 = 25541.
     /// Years outside 1980 to 2107 do not fit in seven bits and are cut by the mask.
     /// </summary>
     protected internal static int DateTimeToPacked( System.DateTime time) { 
       UInt16 packedDate=(UInt16)( ( time.Day & 0x1F) | ( (time.Month << 5) & 0x01E0) | ((time.Year-1980)<<9 & 0xFE00) );
-      UInt16 packedTime=(UInt16)( (time.Second & 0x1f) | ((time.Minute<<5) & 0x07E0) | ((time.Hour << 11) & 0xF800) );
+      UInt16 packedTime=(UInt16)( ((time.Second/2) & 0x1f) | ((time.Minute<<5) & 0x07E0) | ((time.Hour << 11) & 0xF800) );
       return (packedDate << 16) | packedTime;
     }//end method
   }//end class
