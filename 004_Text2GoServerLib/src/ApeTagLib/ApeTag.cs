@@ -58,11 +58,12 @@ namespace ApeTagLib
             // With no items nothing is written at all, not even an empty header and footer.
             if (itemCount != 0)
             {
-                // Size starts at 64, then adds per item 8 bytes of length and flags, the key, one
-                // terminator byte and the value; e.g. one item TITLE=Hi gives 64+8+5+1+2 = 80.
-                tagSize = 64;
+                // Size starts at 32 for the footer, then adds per item 8 bytes of length and flags,
+                // the key, one terminator byte and the value; e.g. one item TITLE=Hi gives
+                // 32+8+5+1+2 = 48.
+                tagSize = 32;
                 foreach (KeyValuePair<string, string> kvp in items)
-                    tagSize += 8 + kvp.Key.Length + 1 + kvp.Value.Length;
+                    tagSize += 8 + kvp.Key.Length + 1 + System.Text.Encoding.UTF8.GetByteCount(kvp.Value);
             }
             else
                 return new byte[0];
@@ -96,11 +97,11 @@ namespace ApeTagLib
                 ms.Write(reserved, 0, 8);
 
                 // Each item is its value length (little-endian), four zero flag bytes, the ASCII
-                // key, a zero terminator and the value in code page 1252.
+                // key, a zero terminator and the value in UTF-8.
                 byte[] itemFlagBytes = new byte[4];
                 foreach (KeyValuePair<string, string> kvp in items)
                 {
-                    int length = kvp.Value.Length;
+                    int length = System.Text.Encoding.UTF8.GetByteCount(kvp.Value);
                     ms.WriteByte((byte)(length & 0xFF));
                     ms.WriteByte((byte)((length >> 8) & 0xFF));
                     ms.WriteByte((byte)((length >> 16) & 0xFF));
@@ -109,7 +110,7 @@ namespace ApeTagLib
 
                     ms.Write(System.Text.Encoding.ASCII.GetBytes(kvp.Key), 0, kvp.Key.Length);
                     ms.WriteByte(0);
-                    ms.Write(System.Text.Encoding.GetEncoding(1252).GetBytes(kvp.Value), 0, kvp.Value.Length);
+                    ms.Write(System.Text.Encoding.UTF8.GetBytes(kvp.Value), 0, length);
                 }
                 // The footer repeats the header except that byte 23 is 0x80: the has-header bit is
                 // set but the header-marker bit is not.
