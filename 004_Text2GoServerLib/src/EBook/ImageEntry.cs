@@ -65,7 +65,9 @@ namespace EBook
 			{
 				// Any load failure is ignored. The previous value of _Image, possibly null, is
 				// then returned.
-				_Image = Image.FromFile(_FullPath);
+				Image loaded = Image.FromFile(_FullPath);
+				UnloadImage();
+				_Image = loaded;
 			}
 			catch (Exception)
 			{
