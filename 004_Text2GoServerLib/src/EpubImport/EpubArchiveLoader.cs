@@ -216,7 +216,7 @@ namespace EpubImport
             {
                 ManifestItem startItem = _spineItemForCover == null ? _spineItems[0] : _spineItemForCover;
                 // Identify an element that is a common cover images element
-                if (startItem.MediaType.StartsWith("images/", StringComparison.InvariantCultureIgnoreCase))
+                if (startItem.MediaType.StartsWith("image/", StringComparison.InvariantCultureIgnoreCase))
                 {
                    ImageEntry im = new ImageEntry(startItem.Href, Path.Combine(_ebookBasePath, startItem.Href));
                    if (im.LoadImage() != null)
@@ -250,6 +250,7 @@ namespace EpubImport
                             imageList.ImageList.Add(img);
                             return;
                         }
+                        img.UnloadImage();
                     }
                 }
             }
@@ -311,6 +312,7 @@ namespace EpubImport
             StringBuilder sb = new StringBuilder();
             bool found = false;
             bool synch = false;
+            string chapterName = string.Empty;
 
             // Go thought the html pieces - and CHUNK them up
             for (; j < ebookContents.Count; j++)
@@ -318,8 +320,6 @@ namespace EpubImport
                 int currParagraph = 0;
                 List<Text2GoDocChapter> paragraphs = ebookContents[j].Value;
                 synch = i < _tocItems.Count && (ebookContents[j].Key.Href == _tocItems[i].FilePart);
-
-                string chapterName = string.Empty;
 
                 // If we are still matching TOC to paragraphs
                 // go paragraph by paragraph untill we find the match to toc object
@@ -481,7 +481,7 @@ namespace EpubImport
                         case "dc:title":
                             bookTitle = reader.ReadString();
                             break;
-                        case "dc:description":
+                        case "dc:creator":
                             bool valid = false;
 
                             if (reader.HasAttributes)
@@ -646,7 +646,7 @@ namespace EpubImport
             if (_tocItemForMetadata != null)
                 ncx = Path.Combine(_ebookBasePath, _tocItemForMetadata.Href);
             else
-                ncx = GetExtractedFilePathForExtension("content.opf");
+                ncx = GetExtractedFilePathForExtension(".ncx");
 
             if (ncx == null)
                 return;
