@@ -21,7 +21,10 @@ namespace IdSharp.ComInterop.Utils
             MethodInfo mi = typeof(AxHost).GetMethod("GetIPictureDispFromPicture", BindingFlags.NonPublic | BindingFlags.Static);
             // The memory stream is left open because GDI+ needs the source stream for as long as
             // an image created from it exists.
-            return mi.Invoke(null, new object[] { Image.FromStream(new MemoryStream(image)) });
+            using (Image picture = Image.FromStream(new MemoryStream(image)))
+            {
+                return mi.Invoke(null, new object[] { picture });
+            }
         }
 
         public object GetIPictureDispFromImage(System.Drawing.Image image)
