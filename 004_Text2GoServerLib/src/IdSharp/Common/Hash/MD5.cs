@@ -45,7 +45,10 @@ namespace IdSharp.Common.Hash
             // make sure we're at the start of the stream!
             stream.Position = 0;
             // Reads to the end of the stream, leaving it positioned there.
-            return _md5.ComputeHash(stream);
+            lock (_md5)
+            {
+                return _md5.ComputeHash(stream);
+            }
         }
 
         public static byte[] CalculateDigest(byte[] data)
