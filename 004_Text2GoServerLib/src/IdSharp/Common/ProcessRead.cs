@@ -69,6 +69,7 @@ namespace IdSharp.Common
                 DuplicateSameAccess))
             {
                 NativeMethods.CloseHandle(_hOutputReadTemp);
+                NativeMethods.CloseHandle(_hErrorWrite);
                 throw new Exception("Error in DuplicateHandle.");
             }
 
@@ -96,6 +97,9 @@ namespace IdSharp.Common
                 true, 0, IntPtr.Zero,
                 null, ref _startupInfo, out _procInfo))
             {
+                NativeMethods.CloseHandle(_hOutputRead);
+                NativeMethods.CloseHandle(_hOutputReadTemp);
+                NativeMethods.CloseHandle(_hErrorWrite);
                 throw new Exception("Error in CreateProcess for command: " + commandLine);
             }
 
@@ -136,6 +140,7 @@ namespace IdSharp.Common
             NativeMethods.CloseHandle(_procInfo.hProcess);
             NativeMethods.CloseHandle(_procInfo.hThread);
             NativeMethods.CloseHandle(_hOutputReadTemp);
+            NativeMethods.CloseHandle(_hOutputRead);
         }
 
         /// <summary>
