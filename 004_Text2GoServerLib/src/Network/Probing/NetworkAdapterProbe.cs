@@ -19,16 +19,26 @@ namespace Network.Probing
 			{
 				hasAdapter = false;
 				ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_NetworkAdapterConfiguration");
-				foreach (System.Management.ManagementObject adapter in searcher.Get())
+				ManagementObjectCollection results = null;
+				try
+				{
+				results = searcher.Get();
+				foreach (System.Management.ManagementObject adapter in results)
 					if (adapter["ipaddress"] != null)
 						if (System.Convert.ToInt32(adapter["IPConnectionMetric"]).Equals(2))
 						{
 							hasAdapter = true;
 							break;
 						}
-				// The searcher is disposed only after the loop ends, whether by finishing or by
-				// break.
+				}
+				finally
+				{
+				if (results != null)
+					results.Dispose();
+				// The searcher is disposed after the loop ends, whether by finishing, by
+				// break or by an exception.
 				searcher.Dispose();
+				}
 			}
 			return hasAdapter;
 		}
