@@ -84,8 +84,14 @@ namespace QuickTime
                 AddChaptersToFile(chapters);
 
             QTWriter writer = new QTWriter(new BinaryWriter(File.Open(filename, FileMode.Create)));
-            root.Write(reader, writer);
-            writer.Writer.Close();
+            try
+            {
+                root.Write(reader, writer);
+            }
+            finally
+            {
+                writer.Writer.Close();
+            }
         }
 
         /// <summary>
@@ -95,6 +101,7 @@ namespace QuickTime
         /// </summary>
         public override string ToString()
         {
+            output = "";
             AppendLine(String.Format("Length: {0}", reader.Length));
 
             OutputTree(root, 0);
