@@ -74,8 +74,9 @@ namespace SecurityInterop
 				return false;
 			}
 
-			return ApplySecurityLabel(
-				pipeHandle.DangerousGetHandle(), SeObjectType.SE_FILE_OBJECT);
+			using (pipeHandle)
+				return ApplySecurityLabel(
+					pipeHandle.DangerousGetHandle(), SeObjectType.SE_FILE_OBJECT);
 		}
 
 		/// <summary>
