@@ -148,8 +148,8 @@ namespace Text2GoServerLib
 
 				if (mKey != Keys.None)
 					builder.Append(mKey.ToString());
-				else if(builder.Length > 2)
-					builder.Remove(builder.Length - 2, 2); //Remove the trailing separator at the end of the hotkey instructions.
+				else if(builder.Length > 0)
+					builder.Remove(builder.Length - 1, 1); //Remove the trailing separator at the end of the hotkey instructions.
 
 				return builder.ToString();
 			}
@@ -212,7 +212,7 @@ namespace Text2GoServerLib
 			{
 				for (int i = 0; i < rhs.Count; i++)
 				{
-					if (lhs[i] != rhs[i])
+					if (!Equals(lhs[i], rhs[i]))
 					{
 						isEqual = false;
 						break;
