@@ -38,7 +38,7 @@ namespace Text2GoServerLib
 		List<CaptureRequest> changesToRender = new List<CaptureRequest>();
 
 		/// <summary>
-		/// Set when a navigation starts and cleared only by failWebPageRender, so
+		/// Set when a navigation starts and cleared by failWebPageRender or when Navigate throws, so
 		/// processNextWebPage starts no second page while one is loading or waiting for capture.
 		/// </summary>
 		bool renderingInProgress;
@@ -200,6 +200,7 @@ namespace Text2GoServerLib
 
 			// Find the first enqueued page and render it.
 			string uri = null;
+			ImageCaptureInfo started = null;
 
 			// Takes the first Pending page in list order, so pages render in the order they were
 			// added.
@@ -209,6 +210,7 @@ namespace Text2GoServerLib
 				{
 					info.state = ImageCaptureState.InProgress;
 					uri = info.url;
+					started = info;
 					break;
 				}
 			}
@@ -229,6 +231,9 @@ namespace Text2GoServerLib
 				// "&amp;#8211;".
 				catch (System.Runtime.InteropServices.COMException)
 				{
+					renderingInProgress = false;
+					webPagesToProcess.Remove(started);
+					informWindowChanges();
 				}
 			}
 		}
