@@ -56,7 +56,7 @@ namespace Text2GoServerLib
 
         public static ImageGrabber Instance
         {
-            [MethodImplAttribute(MethodImplOptions.NoInlining)]
+            [MethodImplAttribute(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
 			get {
 				if (_Instance == null)
 					_Instance = new ImageGrabber();
@@ -128,12 +128,12 @@ namespace Text2GoServerLib
             {
                 int newWidth;
                 int newHeight;
-                // The side that differs most from its target is set to the target exactly, and the
+                // The side with the larger ratio to its target is set to the target exactly, and the
                 // other side is scaled to keep the aspect ratio, capped at its own target. For
-                // example, an 800x600 source with a 300x300 target gives |300-800|=500 >
-                // |300-600|=300, so the width is 300 and the height is min(300, 600*300/800=225),
+                // example, an 800x600 source with a 300x300 target gives 800*300 >
+                // 600*300, so the width is 300 and the height is min(300, 600*300/800=225),
                 // which is 225. Integer division truncates.
-                if (Math.Abs(destWidth-srcImage.Width) > Math.Abs(destHeight-srcImage.Height))
+                if ((long)srcImage.Width*destHeight > (long)srcImage.Height*destWidth)
                 {
                     newWidth = destWidth;
                     newHeight = Math.Min(destHeight, (srcImage.Height*destWidth)/srcImage.Width);
@@ -192,8 +192,9 @@ namespace Text2GoServerLib
         {
             // Handlers run synchronously on whatever thread calls this method. With no subscribers
             // nothing happens.
-            if (_ImageCaptureComplete != null)
-                _ImageCaptureComplete(this, new ImageCaptureCompleteEventArgs(documentId));
+            ImageCaptureCompleteEventHandler handler = _ImageCaptureComplete;
+            if (handler != null)
+                handler(this, new ImageCaptureCompleteEventArgs(documentId));
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
