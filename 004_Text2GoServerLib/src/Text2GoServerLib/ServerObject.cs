@@ -91,9 +91,9 @@ namespace Text2GoServerLib
 			foreach (Delegate receiver in invocationList)
 			{
 				// Each receiver gets its own BeginInvoke, so a slow or failing listener does not
-				// hold up the others; the original multicast delegate goes along as the async
+				// hold up the others; the single receiver goes along as the async
 				// state, and handlers may run in any order.
-				this.asyncFire.BeginInvoke(receiver, args, this.endCallback, eventToFire);
+				this.asyncFire.BeginInvoke(receiver, args, this.endCallback, receiver);
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace Text2GoServerLib
 				// The cast holds because the result comes from a delegate BeginInvoke call, whose
 				// IAsyncResult is a remoting AsyncResult.
 				System.Runtime.Remoting.Messaging.AsyncResult asyncResultAlias = (System.Runtime.Remoting.Messaging.AsyncResult)asyncResult;
-				Delegate dlg = (Delegate)asyncResultAlias.AsyncDelegate;
+				Delegate dlg = (Delegate)asyncResultAlias.AsyncState;
 
 				this.removeEventHandlersForTarget(dlg.Target);
 			}
