@@ -389,11 +389,13 @@ namespace Text2GoServerLib
                 // normally to the caller.
                 XmlSerializer serializer = new XmlSerializer(typeof(Text2GoDocHeader));
 
-                TextWriter textWriter = new StreamWriter(DocumentHeaderPathname);
-                string title = Title;
-                string author = Author;
-                serializer.Serialize(textWriter, m_DocumentHeader);
-                textWriter.Close();
+                using (TextWriter textWriter = new StreamWriter(DocumentHeaderPathname))
+                {
+                    string title = Title;
+                    string author = Author;
+                    serializer.Serialize(textWriter, m_DocumentHeader);
+                    textWriter.Close();
+                }
              }
             catch (Exception Exc)
             {
@@ -418,10 +420,12 @@ namespace Text2GoServerLib
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Text2GoDocHeader));
-                TextReader textReader = new StreamReader(DocumentHeaderPathname);
-
-                Text2GoDocHeader docHeader = serializer.Deserialize(textReader) as Text2GoDocHeader;
-                textReader.Close();
+                Text2GoDocHeader docHeader;
+                using (TextReader textReader = new StreamReader(DocumentHeaderPathname))
+                {
+                    docHeader = serializer.Deserialize(textReader) as Text2GoDocHeader;
+                    textReader.Close();
+                }
 
                 if (docHeader != null)
                 {
@@ -453,10 +457,12 @@ namespace Text2GoServerLib
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Text2GoDocData));
-                TextWriter textWriter = new StreamWriter(DocumentDataPathname);
-                serializer.Serialize(textWriter, m_DocumentData);
+                using (TextWriter textWriter = new StreamWriter(DocumentDataPathname))
+                {
+                    serializer.Serialize(textWriter, m_DocumentData);
 
-                textWriter.Close();
+                    textWriter.Close();
+                }
             }
             catch (Exception Exc)
             {
@@ -475,13 +481,15 @@ namespace Text2GoServerLib
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Text2GoDocData));
-                XmlTextReader textReader = new XmlTextReader(DocumentDataPathname);
-                // With DTD processing prohibited, a data file that contains a DTD makes
-                // Deserialize throw; the catch below handles it and the method returns false.
-                textReader.DtdProcessing = DtdProcessing.Prohibit;
+                using (XmlTextReader textReader = new XmlTextReader(DocumentDataPathname))
+                {
+                    // With DTD processing prohibited, a data file that contains a DTD makes
+                    // Deserialize throw; the catch below handles it and the method returns false.
+                    textReader.DtdProcessing = DtdProcessing.Prohibit;
 
-                m_DocumentData = serializer.Deserialize(textReader) as Text2GoDocData;
-                textReader.Close();
+                    m_DocumentData = serializer.Deserialize(textReader) as Text2GoDocData;
+                    textReader.Close();
+                }
 
                 // Cleared only after a successful read, so a failed load leaves the flag set and
                 // the next call tries again.
@@ -753,7 +761,7 @@ namespace Text2GoServerLib
             // parts.
             string[] textTemp = text.Split(new char[] { '.', '\n' }, 2, StringSplitOptions.RemoveEmptyEntries);
             string title;
-            if (textTemp.GetLength(0) > minLength)
+            if (textTemp.Length > 0 && textTemp[0].Length > minLength)
                 title = textTemp[0];
             else
                 title = text.Substring(0, Math.Min(text.Length, 120));
@@ -792,7 +800,7 @@ namespace Text2GoServerLib
                 int idx = upLine.IndexOf("BY:");
                 if (idx != -1)
                 {
-                    string str = line.Substring(idx + 2);
+                    string str = line.Substring(idx + 3);
                     // Carriage returns are trimmed because the split was made only at line feeds,
                     // which leaves the \r of each CR LF line end.
                     str = str.Trim(new char[] { ' ', '\t', '\r' });
