@@ -2172,6 +2172,11 @@ namespace Text2GoServerLib
 			removeTargetEventHandler(ref mStatusMessageAdded, target);
 			removeTargetEventHandler(ref mClipboardContentsChanged, target);
 
+			if (mExplorerCommand != null)
+				foreach (Delegate explorerHandler in mExplorerCommand.GetInvocationList())
+					if (explorerHandler.Target == target)
+						mExplorerCommand -= (Text2GoLib.ExplorerCommandHandler)explorerHandler;
+
 			if (mMoveDialogToFront == null)
 				return;
 
@@ -3115,11 +3120,12 @@ namespace Text2GoServerLib
 			 )]
 		private void openEBook(EBookDownloader downloader)
 		{
+			BookContracts.BookArchive archive = null;
 			try
 			{
 				// A null archive means the file could not be opened as a book; a message is added
 				// and no document is created.
-				BookContracts.BookArchive archive = ArchiveFactory.OpenArchive(downloader.GetLocalFilename());
+				archive = ArchiveFactory.OpenArchive(downloader.GetLocalFilename());
 
 				if (archive == null)
 				{
@@ -3176,6 +3182,7 @@ namespace Text2GoServerLib
 				// index-aligned.
 				mEBookDocs.Add(doc);
 				mEBookArchives.Add(archive);
+				archive = null;
 
 				// hasChapters needs more than one chapter; a single chapter counts as none.
 				bool hasChapters = doc.ChapterCount > 1;
@@ -3204,6 +3211,8 @@ namespace Text2GoServerLib
 				// Any failure while building the document becomes an error status message naming
 				// the source and the exception text.
 				AddErrorStatusMessage(String.Format(Resources.EBOOK_LOAD_FAILED_0_1, downloader.GetSourceUrl(), ex.Message));
+				if (archive != null)
+					archive.Dispose();
 			}
 		}
 
@@ -3430,8 +3439,10 @@ namespace Text2GoServerLib
 					return;
                     
 				// Handlers are detached from the exporter being replaced, so it can no longer
-				// drive the pipeline.
-				mTrackExporter.TrackExportComplete -= new EventHandler(onItunesComplete);
+				// drive the pipeline; an export still running on it keeps its completion handler,
+				// so it concludes the processing document and the queue goes on with the new one.
+				if (!mTrackExporter.IsImporting)
+					mTrackExporter.TrackExportComplete -= new EventHandler(onItunesComplete);
 				mTrackExporter.ExporterAvailibilityChanged -= new EventHandler(onItunesAvailabilityChanged);
 			}
 
