@@ -67,7 +67,10 @@ namespace Text2GoServerLib
             {
                 List<VoiceSettings> settingValue = (List<VoiceSettings>)this["VoiceSettingsList"];
                 if ((settingValue == null))
+                {
                     settingValue = new List<VoiceSettings>();
+                    this["VoiceSettingsList"] = settingValue;
+                }
                 return settingValue;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -529,7 +532,10 @@ namespace Text2GoServerLib
                 List<AppCommandHotKey> settingValue = 
                     (List<AppCommandHotKey>)this["HotKeyList"];
                 if ((settingValue == null))
+                {
                     settingValue = new List<AppCommandHotKey>();
+                    this["HotKeyList"] = settingValue;
+                }
                 return settingValue;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
