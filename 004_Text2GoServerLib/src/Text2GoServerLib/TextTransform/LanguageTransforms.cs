@@ -84,8 +84,14 @@ namespace Text2GoServerLib.TextTransform
 					// A null resolver stops the reader from fetching external DTDs or entities
 					// named in the file.
 					reader.XmlResolver = null;
-					m_pronDictionarySettings = xmlSerializer.Deserialize(reader) as PronDictionarySettings;
-					reader.Close();
+					try
+					{
+						m_pronDictionarySettings = xmlSerializer.Deserialize(reader) as PronDictionarySettings;
+					}
+					finally
+					{
+						reader.Close();
+					}
 					// Settings just read match the file, so they are not dirty and SaveSettings
 					// will not rewrite them.
 					m_pronDictionarySettings.IsModified = false;
@@ -133,9 +139,11 @@ namespace Text2GoServerLib.TextTransform
 
 				XmlSerializer xml_serializer = new XmlSerializer(typeof(PronDictionarySettings));
 				// StreamWriter replaces any existing file at this path.
-				TextWriter writer = new StreamWriter(GetTransformOptionsPathname());
-				xml_serializer.Serialize(writer, m_pronDictionarySettings);
-				writer.Close();
+				using (TextWriter writer = new StreamWriter(GetTransformOptionsPathname()))
+				{
+					xml_serializer.Serialize(writer, m_pronDictionarySettings);
+					writer.Close();
+				}
 
 				// Cleared only after a successful write; if writing throws, the flag stays set and
 				// a later SaveSettings tries again.
@@ -168,8 +176,14 @@ namespace Text2GoServerLib.TextTransform
 					XmlSerializer xml_serializer = new XmlSerializer(typeof(TextCleanupRuleSettings));
 					XmlTextReader reader = new XmlTextReader(GetTextCleanupRuleSettingsPathname());
 					reader.XmlResolver = null;
-					m_textCleanupRuleSettings = xml_serializer.Deserialize(reader) as TextCleanupRuleSettings;
-					reader.Close();
+					try
+					{
+						m_textCleanupRuleSettings = xml_serializer.Deserialize(reader) as TextCleanupRuleSettings;
+					}
+					finally
+					{
+						reader.Close();
+					}
 					m_textCleanupRuleSettings.IsModified = false;
 				}
 				catch (Exception ex)
@@ -216,9 +230,11 @@ namespace Text2GoServerLib.TextTransform
 				}
 
 				XmlSerializer xml_serializer = new XmlSerializer(typeof(TextCleanupRuleSettings));
-				TextWriter writer = new StreamWriter(GetTextCleanupRuleSettingsPathname());
-				xml_serializer.Serialize(writer, m_textCleanupRuleSettings);
-				writer.Close();
+				using (TextWriter writer = new StreamWriter(GetTextCleanupRuleSettingsPathname()))
+				{
+					xml_serializer.Serialize(writer, m_textCleanupRuleSettings);
+					writer.Close();
+				}
 
 				m_textCleanupRuleSettings.IsModified = false;
 			}
