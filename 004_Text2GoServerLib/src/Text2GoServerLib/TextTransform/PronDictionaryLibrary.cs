@@ -199,9 +199,11 @@ public override bool saveTransformCollection(TextTransformCollection transformCo
         }
         
         var serializer = new XmlSerializer(typeof(PronDictionary));
-        TextWriter writer = new StreamWriter(pathname);
-        serializer.Serialize(writer, transformCollection);
-        writer.Close();
+        using (TextWriter writer = new StreamWriter(pathname))
+        {
+            serializer.Serialize(writer, transformCollection);
+            writer.Close();
+        }
         
         transformCollection.IsModified = false;
         return true;
@@ -280,10 +282,11 @@ public PronEntryChangeLog LoadEntryChangeLog(string changeLogPathname)
     if (File.Exists(changeLogPathname)) {
         try {
             var serializer = new XmlSerializer(typeof(PronEntryChangeLog));
-            var reader = new XmlTextReader(changeLogPathname);
-            reader.XmlResolver = null;
-            changeLog = serializer.Deserialize(reader) as PronEntryChangeLog;
-            reader.Close();
+            using (var reader = new XmlTextReader(changeLogPathname)) {
+                reader.XmlResolver = null;
+                changeLog = serializer.Deserialize(reader) as PronEntryChangeLog;
+                reader.Close();
+            }
             
         } catch (Exception ex) {
             string msg = String.Format("Error reading pronunciation change log XML file {0}: {1}", changeLogPathname, ex.Message);
@@ -320,10 +323,11 @@ public override TextTransformCollection loadTransformCollection(string transform
     try {
         var serializer = new XmlSerializer(typeof(PronDictionary));
         
-        var reader = new XmlTextReader(transformCollectionPathname);
-        reader.XmlResolver = null;
-        transformCollection = serializer.Deserialize(reader) as PronDictionary;
-        reader.Close();
+        using (var reader = new XmlTextReader(transformCollectionPathname)) {
+            reader.XmlResolver = null;
+            transformCollection = serializer.Deserialize(reader) as PronDictionary;
+            reader.Close();
+        }
         
         foreach (PronEntry entry in transformCollection.Entries) {
             entry.ParentCollection = transformCollection;
@@ -619,9 +623,11 @@ private void storeChangeLogToDisk()
             }
             
             var serializer = new XmlSerializer(typeof(PronEntryChangeLog));
-            TextWriter writer = new StreamWriter(changeLogPathname);
-            serializer.Serialize(writer, entriesChangeLog);
-            writer.Close();
+            using (TextWriter writer = new StreamWriter(changeLogPathname))
+            {
+                serializer.Serialize(writer, entriesChangeLog);
+                writer.Close();
+            }
             
         } else if (File.Exists(changeLogPathname)) {
             FileUtilities.deleteFile(changeLogPathname);
