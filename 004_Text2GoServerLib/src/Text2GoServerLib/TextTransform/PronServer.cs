@@ -191,8 +191,9 @@ namespace Text2GoServerLib.TextTransform
         // File formats for correct word list and change lists
         //Correct Word List: flat file with each word on a line
         //Correct Word Change List: flat file, each change on a line preceded by "+" for an added correct word and "*" for a removed correct word.
-        [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateCorrectWordList(List<string> correctWords, List<string> incorrectWords) {
+            lock (this.m_workerLock) lock (this) {
             // The change list is kept sorted by lower-case word so BinarySearch with CompareFirst,
             // which compares the keys, finds an existing change for the same word.
             IComparer<KeyValuePair<string, bool>> comparer = new CompareFirst<string, bool>();
@@ -236,12 +237,14 @@ namespace Text2GoServerLib.TextTransform
             // The change list file is rewritten after every call, and deleted if the adds and
             // removals cancelled to nothing; the main correct-word list file is not written here.
             saveCorrectWordChangeList(this.m_correctWordChangeList, GetCorrectWordChangeListPathname());
+            }
         }
 
 
         // Pronunciation Entry routines.
-        [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdatePronEntries(List<PronEntry> addedEntries, List<PronEntry> removedEntries, List<PronEntry> updatedEntries, List<PronEntry> originalUpdatedEntries) {
+            lock (this.m_workerLock) lock (this) {
             // Changes are logged before the collections' entry lists are edited.
             this.scanAndLogChanges(addedEntries, removedEntries, updatedEntries, originalUpdatedEntries);
 
@@ -287,6 +290,7 @@ namespace Text2GoServerLib.TextTransform
 
             // Reload the conditional pronunciation list if any added, removed or updated entries are conditional
             if (conditionalsInvolved) this.m_pronDictionaryLibrary.filterTextTransformsByCurrentVoice();
+            }
         }
 
 
@@ -577,6 +581,9 @@ namespace Text2GoServerLib.TextTransform
                             break;
                         }
                     }
+
+                    if (spellCheckCount == 0)
+                        spellCheckCount = 100;
                 }
 
                 // A null result skips the batch, so its pairs are never reported, but start still
@@ -593,6 +600,8 @@ namespace Text2GoServerLib.TextTransform
                     // that pair.
                     for (int i = start; i < start + spellCheckCount; i += 2) {
                         bool identified = true;
+                        while (curCorrection < spellResult.Corrections.Length && spellResult.Corrections[curCorrection].Offset < curPosition)
+                            curCorrection++;
 
                         if (curCorrection < spellResult.Corrections.Length) {
                             if (curPosition == spellResult.Corrections[curCorrection].Offset) {
@@ -620,6 +629,9 @@ namespace Text2GoServerLib.TextTransform
 
                 start += spellCheckCount;
             }
+
+            if (!this.m_cancelRequested)
+                this.m_haveLookedForCompoundWords = true;
         }
 
 
@@ -647,6 +659,7 @@ namespace Text2GoServerLib.TextTransform
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void doCheckPronunciation() {
+            lock (this.m_workerLock) {
             // Initialize variables
             this.m_wordList.Clear();
             this.m_correctWordList.Clear();
@@ -700,6 +713,7 @@ namespace Text2GoServerLib.TextTransform
             // onCheckPronunciationComplete then sets Complete after it.
             if (this.m_cancelRequested)
                 onCancelCheckPronunciationComplete();
+            }
         }
 
 
@@ -973,6 +987,8 @@ namespace Text2GoServerLib.TextTransform
                     offset += this.m_incorrectWordList[wordIndex].Key.Length + 1; // Use original text offset.
                     wordIndex++;
                 }
+                else if (wordIndex < stopIndex && offset > nextOffset)
+                    correctionsArrayIndex++;
             }
         }
 
@@ -1123,6 +1139,7 @@ namespace Text2GoServerLib.TextTransform
         /// reported cancel.
         /// </summary>
         private bool m_cancelRequested;
+        private readonly object m_workerLock = new object();
 
         private List<KeyValuePair<string, int>> m_compoundWords =
             new List<KeyValuePair<string, int>>();
