@@ -167,9 +167,10 @@ namespace Text2GoServerLib.TextTransform.Sharing
                {
                   FileInfo fileInfo = new FileInfo(fileListFileName);
                   DateTime lastWriteTime = fileInfo.LastWriteTime;
-                  Process port = System.Diagnostics.Process.Start("notepad.exe", fileListFileName);
-                  port.WaitForExit();
+                  using (Process port = System.Diagnostics.Process.Start("notepad.exe", fileListFileName))
+                     port.WaitForExit();
 
+                  fileInfo.Refresh();
                   if (fileInfo.LastWriteTime > lastWriteTime)
                      attemptToUpdatePassoloOnTriviality = true;
                }
