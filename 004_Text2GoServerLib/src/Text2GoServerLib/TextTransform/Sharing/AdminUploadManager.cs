@@ -75,9 +75,11 @@ namespace Text2GoServerLib.TextTransform.Sharing
             XmlSerializer serializer = new XmlSerializer(typeof(UpdateManifest));
             // StreamWriter overwrites an existing manifest, so the save after the upload loop
             // replaces the first version.
-            TextWriter writer = new StreamWriter(path);
-            serializer.Serialize(writer, u);
-            writer.Close();
+            using (TextWriter writer = new StreamWriter(path))
+            {
+                serializer.Serialize(writer, u);
+                writer.Close();
+            }
             return true;
         }
 
@@ -154,13 +156,19 @@ namespace Text2GoServerLib.TextTransform.Sharing
                 zip.TempFileFolder = tempFileFolder;
                 // Changing to the source folder and adding by bare name stores the entry without a
                 // folder path. The previous directory is restored after saving.
-                Directory.SetCurrentDirectory(Path.GetDirectoryName(path));
-                zip.AddFile(Path.GetFileName(path));
-                zip.Save();
-            }
-            if (!string.IsNullOrEmpty(currentDirectory))
-            {
-                Directory.SetCurrentDirectory(currentDirectory);
+                try
+                {
+                    Directory.SetCurrentDirectory(Path.GetDirectoryName(path));
+                    zip.AddFile(Path.GetFileName(path));
+                    zip.Save();
+                }
+                finally
+                {
+                    if (!string.IsNullOrEmpty(currentDirectory))
+                    {
+                        Directory.SetCurrentDirectory(currentDirectory);
+                    }
+                }
             }
             // Once the source exists this stays true; only a missing source yields false.
             return flag;
