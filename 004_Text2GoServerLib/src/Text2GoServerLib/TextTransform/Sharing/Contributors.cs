@@ -58,8 +58,15 @@ namespace Text2GoServerLib.TextTransform.Sharing
 			// With no resolver, external DTDs and entities named in the file are not fetched.
 			reader.XmlResolver = null;
 			// XML that does not match the Contributors shape throws InvalidOperationException.
-			Contributors photoUploaderStore = ser.Deserialize(reader) as Contributors;
-			reader.Close();
+			Contributors photoUploaderStore;
+			try
+			{
+				photoUploaderStore = ser.Deserialize(reader) as Contributors;
+			}
+			finally
+			{
+				reader.Close();
+			}
 			return photoUploaderStore;
 		}
 
@@ -82,9 +89,11 @@ namespace Text2GoServerLib.TextTransform.Sharing
 			XmlSerializer ser = new XmlSerializer(typeof(Contributors));
 
 			// StreamWriter creates the file or overwrites an existing one.
-			TextWriter writer = new StreamWriter(pathname);
-			ser.Serialize(writer, this);
-			writer.Close();
+			using (TextWriter writer = new StreamWriter(pathname))
+			{
+				ser.Serialize(writer, this);
+				writer.Close();
+			}
 			// The method only returns true; directory or write failures surface as exceptions.
 			return true;
 
