@@ -110,8 +110,14 @@ namespace Text2GoServerLib.TextTransform
                 XmlSerializer serializer
                     = new XmlSerializer(typeof(TextCleanupRules));
                 TextWriter tw = new StreamWriter(pathname);
-                serializer.Serialize(tw, transformCollection);
-                tw.Close();
+                try
+                {
+                    serializer.Serialize(tw, transformCollection);
+                }
+                finally
+                {
+                    tw.Close();
+                }
 
                 transformCollection.IsModified = false;
             }
@@ -280,9 +286,15 @@ namespace Text2GoServerLib.TextTransform
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(TextCleanupRules));
                 XmlTextReader reader = new XmlTextReader(transformCollectionPathname);
-                reader.XmlResolver = null;
-                textCleanupRuleList = serializer.Deserialize(reader) as TextCleanupRules;
-                reader.Close();
+                try
+                {
+                    reader.XmlResolver = null;
+                    textCleanupRuleList = serializer.Deserialize(reader) as TextCleanupRules;
+                }
+                finally
+                {
+                    reader.Close();
+                }
 
                 // update the entry parent references
                 foreach (TextCleanupRule entry in textCleanupRuleList.Entries)
