@@ -39,6 +39,7 @@ namespace Text2GoServerLib.TextTransform
         private string _currentHostName = string.Empty;
         private string _currentVendor = string.Empty;
         private string _currentLangCode = string.Empty;
+        private string _currentNarrator = string.Empty;
         /// <summary>
         /// Directory holding one file per collection; the constructor creates it if absent.
         /// </summary>
@@ -177,8 +178,7 @@ namespace Text2GoServerLib.TextTransform
             _currentHostName = hostNameFromURL;
 
             // Starts as the lowercased name passed in and becomes the voice's lowercased
-            // FriendlyName when attributes are found. It goes only to this filter call and is not
-            // cached.
+            // FriendlyName when attributes are found. It is cached for later re-filtering.
             string narrator = _currentVoiceName;
             VoiceAttributes textToSpeechVoice = null;
             if (!string.IsNullOrEmpty(currentVoiceName))
@@ -212,6 +212,7 @@ namespace Text2GoServerLib.TextTransform
                     _currentLangCode = textToSpeechVoice.LangCode.ToLower();
             }
 
+            _currentNarrator = narrator;
             filterTextTransformsByVoice(narrator, _currentCultureName, _currentLangCode, _currentVendor, _currentHostName);
         }
 
@@ -271,7 +272,7 @@ namespace Text2GoServerLib.TextTransform
         {
             // Reruns the subclass filter with the cached values, for example after collections
             // have changed.
-            filterTextTransformsByVoice(_currentVoiceName, _currentCultureName, _currentLangCode, _currentVendor, _currentHostName);
+            filterTextTransformsByVoice(_currentNarrator, _currentCultureName, _currentLangCode, _currentVendor, _currentHostName);
         }
 
         public int getTransformCollectionIndexById(string id)
@@ -350,7 +351,7 @@ namespace Text2GoServerLib.TextTransform
                         transformCollection.Id = System.Guid.NewGuid().ToString();
                         // Saving right away makes the generated Id persist, so the collection
                         // keeps the same Id on the next load.
-                        saveTransformCollection(transformCollection, GetTransformCollectionPathname(transformCollection));
+                        saveTransformCollection(transformCollection, filePath);
                     }
                     transformCollection.Library = this;
                     collections.Add(transformCollection);
