@@ -194,6 +194,7 @@ namespace TrackExport
 					IID3v2 tag = new ID3v2( doc.AudioMp3Filename );
 					setPictureInTag(tag, doc.ImageList.GetImageFullpath(doc.ArtworkFilename) );
                     tag.Save(doc.AudioMp3Filename);
+					disposePictures(tag);
 				}
 			} catch (Exception ex) {
 				EventLogUtilities.logException(EventLogSource.EvraVexEventLog, ex);
@@ -355,6 +356,7 @@ namespace TrackExport
 				setPictureInTag(tag, artwork);
 
 				tag.Save(mp3filename);
+				disposePictures(tag);
 			} catch (Exception ex) {
 				// Tagging errors are logged and swallowed, so the part stays in its playlist
 				// folder even when tagging fails.
@@ -380,6 +382,16 @@ namespace TrackExport
 					EventLogUtilities.logException(EventLogSource.EvraVexEventLog, ex);
 				}
 			}
+		}
+
+		//----------------------------------------------------------
+		// Releases the artwork images held by the tag.   (helper).
+		//----------------------------------------------------------
+		private static void disposePictures(IID3v2 tag)
+		{
+			foreach (IAttachedPicture picture in tag.PictureList)
+				if (picture.Picture != null)
+					picture.Picture.Dispose();
 		}
 
 		//----------------------------------------------------------
@@ -450,8 +462,9 @@ namespace TrackExport
 		private void delayedExportCompleteNotification()
 		{
 			// Raised synchronously on the thread that ran the completion callback.
-			if (null != TrackExportCompleteEvent)
-				TrackExportCompleteEvent(this, EventArgs.Empty);
+			EventHandler handler = TrackExportCompleteEvent;
+			if (null != handler)
+				handler(this, EventArgs.Empty);
 		}
 
 		//----------------------------------------------------------
