@@ -183,7 +183,8 @@ namespace TrackExportAggregation
          */
         public void cancel()
         {
-            _activeExporter.cancel();
+            if (_activeExporter != null)
+                _activeExporter.cancel();
             // Clearing the active exporter sends later state queries back to the selected one.
             setCurrentExporter(null);
         }
@@ -257,8 +258,9 @@ namespace TrackExportAggregation
 
         private void HandleAvailibilityChanged(object sender, EventArgs e)
         {
-            if (_exporterAvailabilityChanged != null)
-                _exporterAvailabilityChanged(this, e);
+            EventHandler handler = _exporterAvailabilityChanged;
+            if (handler != null)
+                handler(this, e);
         }
 
         private void HandleTrackExportComplete(object sender, EventArgs e)
@@ -266,8 +268,9 @@ namespace TrackExportAggregation
             // The active exporter is cleared before listeners run, so their queries already see
             // the selected exporter again.
             setCurrentExporter(null);
-            if (_trackExportComplete != null)
-                _trackExportComplete(this, e);
+            EventHandler handler = _trackExportComplete;
+            if (handler != null)
+                handler(this, e);
         }
 
         private TrackExporterBase CurrentExporter
