@@ -22,9 +22,15 @@ namespace Text2GoServerLib.TextTransform
             if (File.Exists(pathname))
             {
                 XmlTextReader reader = new XmlTextReader(pathname);
-                reader.XmlResolver = null;
-                m_ChangedRuleList = (List<string>)new XmlSerializer(typeof(List<string>)).Deserialize(reader);
-                reader.Close();
+                try
+                {
+                    reader.XmlResolver = null;
+                    m_ChangedRuleList = (List<string>)new XmlSerializer(typeof(List<string>)).Deserialize(reader);
+                }
+                finally
+                {
+                    reader.Close();
+                }
             }
         }
 

@@ -187,10 +187,15 @@ namespace Text2GoServerLib.TextTransform.Sharing {
 		private UpdateManifest _deserializeUpdateManifest( string serializationFilePathname ){
 			System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer( typeof( UpdateManifest ) );
 			System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader( serializationFilePathname );
-			reader.XmlResolver = null;
-			UpdateManifest manifest = serializer.Deserialize(reader) as UpdateManifest;
-			reader.Close();
-			return manifest;
+			try
+			{
+				reader.XmlResolver = null;
+				return serializer.Deserialize(reader) as UpdateManifest;
+			}
+			finally
+			{
+				reader.Close();
+			}
 		}
 
 		public PronUpdateManagerState State {
