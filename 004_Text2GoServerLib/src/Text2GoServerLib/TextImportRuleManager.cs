@@ -28,7 +28,7 @@ namespace Text2GoServerLib
         #region Static Properties
         public static TextImportRuleManager Instance
         {
-            [MethodImplAttribute(MethodImplOptions.NoInlining)]
+            [MethodImplAttribute(MethodImplOptions.NoInlining | MethodImplOptions.Synchronized)]
             get
             {
                 if (_Instance == null)

@@ -525,8 +525,9 @@ namespace Text2GoServerLib
         private void raiseExportCompleteEvent()
         {
             // Handlers run synchronously on the calling thread.
-            if (trackExportComplete != null)
-                trackExportComplete(this, EventArgs.Empty);
+            EventHandler handler = trackExportComplete;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -863,8 +864,9 @@ namespace Text2GoServerLib
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void raiseExporterAvailibilityChanged()
         {
-            if (exporterAvailibilityChanged != null)
-                exporterAvailibilityChanged(this, EventArgs.Empty);
+            EventHandler handler = exporterAvailibilityChanged;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -332,8 +332,9 @@ namespace Text2GoServerLib.TextTransform.Sharing {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void _fireStateChanged(){
-			if( _updateStateChanged != null )
-				_updateStateChanged( this, EventArgs.Empty );
+			EventHandler handler = _updateStateChanged;
+			if( handler != null )
+				handler( this, EventArgs.Empty );
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
