@@ -147,6 +147,10 @@ namespace Tests
                 });
                 Assert.Equal(PronNewState.Incorrect, entry.NewState);
 
+                // Unticking its Show box hides the edited word, and Apply still saves it.
+                program.OnForm(() => Field<CheckBox>(check, "_chkbxPronMisspelt").Checked = false);
+                Assert.Equal(0, program.OnForm(() => entries.Count));
+
                 // Apply first asks once whether corrections are shared.
                 Press(check, "_btnApply");
                 Form question = WaitForForm<Form>(f => f.GetType().Name == "MessageBoxForm");
@@ -257,6 +261,14 @@ namespace Tests
                 program.OnForm(() => Field<Button>(edit, "btnResultSpeak").PerformClick());
                 StartedProgram.WaitUntil(() => Directory.Exists(speaker) && Directory.GetFiles(speaker).Length > spoken, "the result was not spoken", 20);
                 StartedProgram.WaitUntil(() => !Server.IsSpeaking, "speaking did not end", 20);
+
+                // With no folder chosen the rule cannot be saved, and the editor stays open.
+                ComboBox folders = Field<ComboBox>(edit, "cbxBucketFolder");
+                int folder = program.OnForm(() => folders.SelectedIndex);
+                program.OnForm(() => { folders.SelectedIndex = -1; Field<Button>(edit, "btnAccept").PerformClick(); });
+                System.Threading.Thread.Sleep(500);
+                Assert.True(program.OnForm(() => edit.Visible));
+                program.OnForm(() => folders.SelectedIndex = folder);
 
                 program.OnForm(() => Field<Button>(edit, "btnAccept").PerformClick());
                 // The new rule is listed and selected once the editor's ShowDialog returns, with its

@@ -123,7 +123,7 @@ namespace Tests
             {
                 zip.AddEntry("mimetype", "application/epub+zip");
                 zip.AddEntry("META-INF/container.xml", "<?xml version=\"1.0\"?><container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
-                zip.AddEntry("OEBPS/content.opf", "<?xml version=\"1.0\"?><package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\"><metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>The Two Rivers</dc:title></metadata>"
+                zip.AddEntry("OEBPS/content.opf", "<?xml version=\"1.0\"?><package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\"><metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>The Two Rivers</dc:title><dc:creator>Ann Lake</dc:creator><dc:description>Where two rivers meet.</dc:description></metadata>"
                     + "<manifest><item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/><item id=\"c2\" href=\"text/two.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c1\" href=\"text/one.xhtml\" media-type=\"application/xhtml+xml\"/></manifest>"
                     + "<spine toc=\"ncx\"><itemref idref=\"c1\"/><itemref idref=\"c2\"/></spine></package>");
                 zip.AddEntry("OEBPS/toc.ncx", "<?xml version=\"1.0\"?><!DOCTYPE ncx PUBLIC \"-//NISO//DTD ncx 2005-1//EN\" \"http://www.daisy.org/z3986/2005/ncx-2005-1.dtd\"><ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><navMap>"
@@ -138,6 +138,7 @@ namespace Tests
             Text2GoDoc doc = NextDoc();
 
             Assert.Equal("The Two Rivers", doc.Title);
+            Assert.Equal("Ann Lake", doc.Author);
             Assert.Equal(2, doc.ChapterCount);
             Assert.Equal("First River", doc.Chapters[0].Title);
             Assert.Equal("Chapter One\r\nThe water ran north.", doc.Chapters[0].PlainText);

@@ -199,6 +199,11 @@ namespace Tests
             Assert.Equal("All Text2Go", Server.CurrentPlayListName.Name);
             StartedProgram.WaitUntil(() => program.OnForm(() => Item("playListCommand").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Checked).Text) == "All Text2Go",
                 "the menu did not check the chosen playlist", 10);
+
+            // The submenu keeps its items, and choosing the chosen list again keeps its check.
+            ToolStripMenuItem again = SubMenu("playListCommand").First(i => i.Text == "All Text2Go");
+            program.OnForm(() => again.PerformClick());
+            Assert.Same(again, SubMenu("playListCommand").Single(i => i.Checked));
         }
 
         [Fact]
@@ -269,6 +274,9 @@ namespace Tests
                 program.OnForm(() => Server.ExecuteExplorerCommand -= handler);
                 bindings.Remove(9001);
             }
+
+            // While only modifiers are held, the options dialog names them whole.
+            Assert.Equal("Ctrl+Shift", new Text2GoServerLib.AppCommandHotKey("", false, true, true, false, Keys.None).Description);
         }
 
         [Fact]

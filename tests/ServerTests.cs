@@ -164,6 +164,11 @@ namespace Tests
             Assert.False(server.IsCurrentDocPresent);
             Assert.Equal(string.Empty, server.CurrentDocumentText);
             WaitUntil(() => changes >= 4, "CurrentDocChanged was not raised for each change");
+
+            // A long enough first sentence names the document, and a "By:" line its author.
+            Assert.True(server.addText("A long first sentence names the story. It goes on from here.\nBy: Jane Doe", null, "Example"));
+            Assert.Equal("A long first sentence names the story", server.CurrentDoc.Title);
+            Assert.Equal("Jane Doe", server.CurrentDoc.Author);
         }
 
         [Fact]
@@ -320,6 +325,17 @@ namespace Tests
         {
             Assert.Equal("Read <emph>this</emph> now, not snake_case_words.<silence msec=\"1000\"/>",
                 TextImportRuleManager.Instance.processPreConvertRules("Read _this_ now, not snake_case_words."));
+        }
+
+        [Fact]
+        public void ImagesAreScaledToFitTheirBoxKeepingTheirShape()
+        {
+            using (System.Drawing.Bitmap wide = new System.Drawing.Bitmap(400, 100))
+            using (System.Drawing.Bitmap scaled = ImageGrabber.ScaleImage(wide, 500, 50))
+                Assert.Equal(new System.Drawing.Size(200, 50), scaled.Size);
+            using (System.Drawing.Bitmap page = new System.Drawing.Bitmap(800, 600))
+            using (System.Drawing.Bitmap scaled = ImageGrabber.ScaleImage(page, 300, 300))
+                Assert.Equal(new System.Drawing.Size(300, 225), scaled.Size);
         }
 
         [Fact]

@@ -23,6 +23,12 @@ namespace Tests
             public void Flip() { Descending = !Descending; SortPredicateChanged?.Invoke(this, EventArgs.Empty); }
         }
 
+        class LengthOnly : ISortPredicate<string>
+        {
+            public event EventHandler SortPredicateChanged;
+            public int Compare(string a, string b) { return a.Length - b.Length; }
+        }
+
         class StartsWith : IFilter<string>
         {
             public event EventHandler FilterChanged;
@@ -70,6 +76,12 @@ namespace Tests
             Assert.False(File.Exists(copy));
             Assert.Equal("x", File.ReadAllText(Path.Combine(dir, "report (2).txt")));
             Assert.Equal(2, FileUtilities.getFilesInDirectory(dir, "*.txt").Length);
+            // A name with a dot of its own keeps it, and a move that fails keeps the file it would replace.
+            string dotted = Path.Combine(dir, "index.en.txt");
+            File.WriteAllText(dotted, "z");
+            Assert.Equal(Path.Combine(dir, "index.en (2).txt"), FileUtilities.GetUniqueFilename(dotted));
+            Assert.False(FileUtilities.moveFile(copy, dotted));
+            Assert.Equal("z", File.ReadAllText(dotted));
             Assert.True(FileUtilities.deleteFilesInDirectory(dir, "*.txt"));
             Assert.Empty(FileUtilities.getFilesInDirectory(dir, "*.txt"));
             Assert.False(FileUtilities.moveFile(copy, report));
@@ -95,6 +107,14 @@ namespace Tests
             model.RemoveRange(new[] { 0, 2 });
             Assert.Equal(new[] { "bb" }, model.ToArray());
             Assert.Equal(2, removed.Count);
+
+            // Among items that sort alike, the very item asked for is removed and found.
+            var alike = new SortedListModel<string>();
+            alike.SortPredicate = new LengthOnly();
+            alike.AddRange(new[] { "ab", "cd" });
+            alike.Remove("cd");
+            Assert.Equal(new[] { "ab" }, alike.ToArray());
+            Assert.False(alike.Contains("xy"));
         }
 
         [Fact]
@@ -117,6 +137,24 @@ namespace Tests
             Assert.Equal(0, view.Count);
             view.Filter = null;
             Assert.Equal(2, view.Count);
+        }
+
+        [Fact]
+        public void FilteredModelFollowsRemovalsOfHiddenItemsAndASortChange()
+        {
+            var source = new SortedListModel<string>();
+            var sort = new ByLength();
+            source.SortPredicate = sort;
+            var view = new FilteredListModel<string>(source);
+            var filter = new StartsWith { Prefix = "a" };
+            view.Filter = filter;
+            source.AddRange(new[] { "b", "ab", "ac" });
+            source.Remove("b");
+            Assert.Equal(new[] { "ab", "ac" }, view.ToList());
+            source.AddRange(new[] { "a", "bb", "ccc" });
+            filter.Set("b");
+            sort.Flip();
+            Assert.Equal(new[] { "bb" }, view.ToList());
         }
 
         [Fact]

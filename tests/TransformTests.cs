@@ -98,6 +98,26 @@ namespace Tests
         }
 
         [Fact]
+        public void CleanupRuleForAVoiceStillAppliesAfterTheRulesAreProcessedAgain()
+        {
+            LanguageTransforms lt = Transforms("a");
+            TextCleanupRules rules = (TextCleanupRules)lt.TextCleanupRuleLibraries.AddNewCollection();
+            rules.Name = "Voice";
+            TextCleanupRule rule = rules.CreateRule();
+            rule.Name = "Dr";
+            rule.RegExMatch = @"\bDr\.";
+            rule.RegExReplace = "Doctor";
+            // The rule editor stores the voice's friendly name.
+            rule.Voice = "English (America)";
+            rules.AddRule(rule);
+            lt.SaveTransformCollection(rules);
+            lt.TextCleanupRuleLibraries.Load();
+            Assert.Equal("Doctor Who", lt.PerformTextCleanup("English_(America)", null, "Dr. Who", false));
+            lt.TextCleanupRuleLibraries.ProcessLoadedTransformCollections();
+            Assert.Equal("Doctor Who", lt.PerformTextCleanup("English_(America)", null, "Dr. Who", false));
+        }
+
+        [Fact]
         public void CollectionsSaveRenameLoadAndDelete()
         {
             LanguageTransforms lt = Transforms("a");
@@ -160,6 +180,14 @@ namespace Tests
             Assert.Empty(server.MisspeltWordList);
             Assert.Contains(new KeyValuePair<string, int>("dgo", 1), server.CorrectWordList);
             Assert.Equal(new[] { "+dgo" }, File.ReadAllLines(server.GetCorrectWordChangeListPathname()));
+
+            // The compound word search ends on a very long word, and is not run again once done.
+            doc.Text = "The " + string.Concat(Enumerable.Repeat("abcdefg", 8)) + " ends.";
+            lt.CheckPronunciation(new List<Text2GoDoc> { doc }, null, null);
+            WaitFor(() => server.State == PronServerState.Complete);
+            server.FindCompoundWords();
+            WaitFor(() => server.State == PronServerState.Complete);
+            Assert.True(server.HaveLookedForCompoundWords);
         }
 
         [Fact]
