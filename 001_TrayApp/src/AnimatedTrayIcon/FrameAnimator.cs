@@ -103,13 +103,13 @@ namespace AnimatedTrayIcon {
                 if (cnt <= 1) { return; }
                 this.loadTable = new List<KeyValuePair<Icon, int>>(cnt);
                 // 待ち時間情報
-                PropertyItem p1 = this.bitmap.GetPropertyItem(20736);
+                PropertyItem frameDelays = this.bitmap.GetPropertyItem(20736);
 
                 for (int i = 0; i < cnt; i++) {
                     this.bitmap.SelectActiveFrame(dim, i);
-                    int t1 = (p1 != null && i * 4 + 3 < p1.Len) ? BitConverter.ToInt32(p1.Value, i * 4) * 10 : 100;
-                    if (t1 <= 0) { t1 = 100; }
-                    this.loadTable.Add(new KeyValuePair<Icon, int>(Icon.FromHandle(this.bitmap.GetHicon()), t1));
+                    int delay = (frameDelays != null && i * 4 + 3 < frameDelays.Len) ? BitConverter.ToInt32(frameDelays.Value, i * 4) * 10 : 100;
+                    if (delay <= 0) { delay = 100; }
+                    this.loadTable.Add(new KeyValuePair<Icon, int>(Icon.FromHandle(this.bitmap.GetHicon()), delay));
                 }
 
                 this.holder[this.bitmap] = this.loadTable;

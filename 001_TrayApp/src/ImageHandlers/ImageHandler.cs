@@ -10,16 +10,16 @@ using Text2GoHttp;
 namespace ImageHandlers {
     // HTTP サーバー (data: ディレクトリ用)
     class ImageHandler : RouteHandler {
-        private System.Collections.Generic.Dictionary<string, Image> disableprocesed = new System.Collections.Generic.Dictionary<string, Image>();
+        private System.Collections.Generic.Dictionary<string, Image> disabledImages = new System.Collections.Generic.Dictionary<string, Image>();
 
         // コンストラクタ
         internal ImageHandler()
             : base("data") {
 
-            this.Prefixes.Add("png");
-            this.Prefixes.Add("jpg");
-            this.Prefixes.Add("gif");
-            this.Prefixes.Add("ico");
+            this.Extensions.Add("png");
+            this.Extensions.Add("jpg");
+            this.Extensions.Add("gif");
+            this.Extensions.Add("ico");
 
         }
 
@@ -29,14 +29,14 @@ namespace ImageHandlers {
             Image img = null;
             if (filename.EndsWith("-disabled")) {
                 filename = filename.Substring(0, filename.Length - ("-disabled".Length));
-                if (this.disableprocesed.TryGetValue(filename, out img) == false) {
+                if (this.disabledImages.TryGetValue(filename, out img) == false) {
                     Image s_image = SharedProperties.GetObject(filename) as Image;
                     if (s_image != null) {
                         Image temp = s_image.Clone() as Image;
                         using (Graphics g = Graphics.FromImage(temp)) {
                             g.Clear(System.Drawing.Color.Transparent);
                             ControlPaint.DrawImageDisabled(g, s_image, 0, 0, Color.White);
-                            this.disableprocesed[filename] = temp;
+                            this.disabledImages[filename] = temp;
                             img = temp;
                         }
                     }

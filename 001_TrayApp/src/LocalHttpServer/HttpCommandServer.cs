@@ -63,7 +63,7 @@ namespace LocalHttpServer {
 
         // ディレクトリサーバの追加
         internal void RegisterHandler(RouteHandler dir) {
-            foreach (string ext in dir.Prefixes) this.dirResources[ext] = dir;
+            foreach (string ext in dir.Extensions) this.dirResources[ext] = dir;
         }
 
         //接続の受け入れ
@@ -101,8 +101,7 @@ namespace LocalHttpServer {
                 //POST or other
                 if (request.HasEntityBody) {
                     Stream input = request.InputStream;
-                    System.Text.Encoding encoding = request.ContentEncoding;
-                    StreamReader reader = new StreamReader(input, encoding);
+                    StreamReader reader = new StreamReader(input, request.ContentEncoding);
                     rawdata = reader.ReadToEnd();
                     input.Close();
                     reader.Close();

@@ -1,5 +1,5 @@
 /*
- * Abstract base for request handlers, each holding a list of URL prefixes seeded by its
+ * Abstract base for request handlers, each holding a list of file extensions seeded by its
  * constructor.
  */
 using System;
@@ -8,16 +8,16 @@ using System.Net;
 
 namespace Text2GoHttp {
     abstract internal class RouteHandler {
-        internal abstract void HandleRequest(String request, String form, HttpListenerContext context);
-        List<String> urls = new List<String>();
-        internal RouteHandler(String url) {
-            urls.Add(url);
+        internal abstract void HandleRequest(String filename, String ext, HttpListenerContext context);
+        List<String> extensions = new List<String>();
+        internal RouteHandler(String extension) {
+            extensions.Add(extension);
         }
         /// <summary>
-        /// Returns the live list, so additions made through it change this handler's prefixes.
+        /// Returns the live list, so additions made through it change this handler's extensions.
         /// </summary>
-        internal List<String> Prefixes {
-            get { return urls; }
+        internal List<String> Extensions {
+            get { return extensions; }
         }
     }
 }

@@ -44,9 +44,8 @@ namespace TrayApp
             // only its object handle is kept in serverHandle.
             httpServerDomain = AppDomain.CreateDomain("Text2GoHttpServerDomain");
 
-            Type refType = typeof(Text2GoServerLib.Text2GoServerRegistration);
             serverHandle = httpServerDomain.CreateInstance(
-                refType.Assembly.FullName, "Text2GoServerLib.Text2GoServerRegistration");
+                typeof(Text2GoServerLib.Text2GoServerRegistration).Assembly.FullName, "Text2GoServerLib.Text2GoServerRegistration");
 
             theServer = Text2GoLocalServer.Instance;
             theServer.StartRemoteServerOnFailureToConnect = false;
@@ -69,7 +68,7 @@ namespace TrayApp
 
             // Both clipboard helpers start inactive here in effect; their IsActive flags are set
             // from the server's settings in updateAutoAddFromClipboard and
-            // onAutoAddFromClipboard_enabledChanged.
+            // updateAutoSpeakFromClipboard.
             autoAddFromClipboard = new AutoAddTextFromClipboard(theServer);
             autoSpeakFromClipboard = new AutoSpeakTextFromClipboard(theServer);
             
@@ -344,7 +343,7 @@ namespace TrayApp
         /// </summary>
         private void registerHotKeys()
         {
-            theServer.SettingsUpdater.FailedHotKeyList = hotKeyManager.RegistryCommands(
+            theServer.SettingsUpdater.FailedHotKeyList = hotKeyManager.RegisterCommands(
                 theServer, theServer.SettingsUpdater.HotKeyList, theServer.SettingsUpdater.IsHotKeyListDisabled);
         }
 
@@ -372,7 +371,7 @@ namespace TrayApp
         private void onIsAutoAddFromClipboardEnabledChanged(object sender, System.EventArgs e)
         {
             updateAutoAddFromClipboard();
-            onAutoAddFromClipboard_enabledChanged();
+            updateAutoSpeakFromClipboard();
         }
 
         private void updateAutoAddFromClipboard()
@@ -380,7 +379,7 @@ namespace TrayApp
             autoAddFromClipboard.IsActive = theServer.IsAutoAddFromClipboardEnabled;
         }
 
-        private void onAutoAddFromClipboard_enabledChanged()
+        private void updateAutoSpeakFromClipboard()
         {
             autoSpeakFromClipboard.IsActive = theServer.IsAutoSpeakFromClipboardEnabled;
         }
@@ -479,7 +478,7 @@ namespace TrayApp
             // If we called showBalloonTip without duration, it works fine, since 
             // the property machinery will hide and reshow the balloon tip.
             // In order to have a fixed duration, we will just use a timer.
-            notifyIcon.ShowBalloonTip((int)timerForStatusMsg.Interval, msg.Title, msg.Message, msg.Icon);
+            notifyIcon.ShowBalloonTip(timerForStatusMsg.Interval, msg.Title, msg.Message, msg.Icon);
             timerForStatusMsg.Start();
 
             // The shown message is removed so the next call takes the following one.

@@ -3,7 +3,7 @@
  * automatic speaking of copied text on or off) and binds Windows global hot keys to them for one
  * window. Each CommandInfo describes a command and builds an instance for a server. HotKeyManager
  * registers key combinations, maps each issued id to its command, and runs that command when the
- * owning window passes a WM_HOTKEY message to DispatchHotKeyMessage. RegistryCommands drops all
+ * owning window passes a WM_HOTKEY message to DispatchHotKeyMessage. RegisterCommands drops all
  * earlier bindings, so it must be rerun with the full list whenever that list changes.
  */
 using System;
@@ -138,7 +138,7 @@ namespace QuadaRen.AppCommands
         /// isDisabled set, nothing is bound, and a key is reported only if another registration
         /// already holds it. Otherwise, a key is reported when its registration fails.
         /// </summary>
-        public List<AppCommandHotKey> RegistryCommands(Text2GoLocalServer server, List<AppCommandHotKey> hotKeyList, bool isDisabled)
+        public List<AppCommandHotKey> RegisterCommands(Text2GoLocalServer server, List<AppCommandHotKey> hotKeyList, bool isDisabled)
         {
             List<AppCommandHotKey> errorList = new List<AppCommandHotKey>();
             this.UnregisterAllHandlers();
