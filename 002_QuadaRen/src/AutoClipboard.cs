@@ -50,16 +50,16 @@ namespace QuadaRen
                     if (mIsActive)
                     {
                         mLocalServer.ClipboardContentsChanged += OnClipboardContentsChanged;
-                        clipToggled = true;
+                        isSubscribed = true;
                     }
                     else
                     {
-                        // clipToggled guards the removal, so deactivating only unsubscribes a
+                        // isSubscribed guards the removal, so deactivating only unsubscribes a
                         // handler that this monitor added.
-                        if (clipToggled)
+                        if (isSubscribed)
                         {
                             mLocalServer.ClipboardContentsChanged -= OnClipboardContentsChanged;
-                            clipToggled = false;
+                            isSubscribed = false;
                         }
                     }
                 }
@@ -114,7 +114,7 @@ namespace QuadaRen
 
 
         // true while this monitor is subscribed to the server's clipboard event
-        bool clipToggled;
+        bool isSubscribed;
     }
 
 

@@ -199,7 +199,7 @@ namespace QuadaRen
         /// as not added.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool addText(string text, string text2, string text3)
+        public bool addText(string textToAdd, string locationUrl, string locationName)
         {
             return false;
         }
@@ -252,12 +252,12 @@ namespace QuadaRen
         /// stay false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void speakText(string textToSpeak, string text2)
+        public void speakText(string textToSpeak, string locationUrl)
         {   
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void speakText(VoiceSettings voiceSettings, string textToSpeak, string text2, bool text3)
+        public void speakText(VoiceSettings voiceSettings, string locationUrl, string textToSpeak, bool cleanupTextFirst)
         {   
         }
 

@@ -1310,14 +1310,13 @@ namespace QuadaRen
                                 _server.checkPronunciation( text, null );
                 }
                 /// <summary>
-                /// The (string)null cast binds the call to the checkDocPronunciation overload whose
-                /// second parameter is a string. Nothing happens when there is no current document.
+                /// Nothing happens when there is no current document.
                 /// </summary>
                 private void onCheckCurrentDocMenuClick( object sender, EventArgs e )
                 {
                         Text2GoDoc doc = _server.CurrentDoc;
                         if (doc != null)
-                                _server.checkDocPronunciation( doc, (string)null );
+                                _server.checkDocPronunciation( doc, null );
                 }
                 /// <summary>
                 /// Existing documents are checked from the status view, which opens on its
@@ -1329,12 +1328,11 @@ namespace QuadaRen
                 }
                 /// <summary>
                 /// Uses the list overload of checkDocPronunciation with an empty list, so the call
-                /// carries no documents. The (string)null cast again selects the string-typed
-                /// second parameter.
+                /// carries no documents.
                 /// </summary>
                 private void onEditCorrectionsMenuClick( object sender, EventArgs e )
                 {
-                        _server.checkDocPronunciation( new List<Text2GoDoc>(), (string)null );
+                        _server.checkDocPronunciation( new List<Text2GoDoc>(), null );
                 }
                 /// <summary>
                 /// Toggles by reading and then writing the server setting. The item's label changes

@@ -257,7 +257,7 @@ namespace QuadaRen
 			item.Text = doc.Title;
 			// The Tag holds the document itself; onChange finds rows by it and
 			// onSelectedIndexChanged reads selections from it.
-			item.Tag = doc as Text2GoDoc;
+			item.Tag = doc;
 			// The resource key is built from the enum name, so Paused gives DocumentStatePaused. A
 			// state with no such resource gets a null tooltip.
 			string docState = string.Format("DocumentState{0}", doc.CurrentState);

@@ -40,10 +40,10 @@ namespace QuadaRen
         private const string CHECK_PRONUNCIATION_DIALOG = "CheckPronunciationDlg";
         private const string VIEW_EDIT_CURRENT_DOC_DIALOG = "ViewEditCurrentDocDlg";
 
-        private delegate IText2GoServer InvokeHandler_0();
-        private delegate void InvokeHandler_1(EventHandler e);
-        private delegate void InvokeHandler_2(string p);
-        private delegate void InvokeHandler_ExplorerCommand_0(ExplorerCommandEventArgs e);
+        private delegate IText2GoServer ConnectRemoteHandler();
+        private delegate void InvokeEventHandler(EventHandler e);
+        private delegate void MoveToFrontHandler(string p);
+        private delegate void SendExplorerCommandHandler(ExplorerCommandEventArgs e);
 
         #region Constructors
         //Constructor
@@ -53,10 +53,10 @@ namespace QuadaRen
         {
             InitializeComponent();
 
-            invokeConnectRemote = new InvokeHandler_0(connectRemoteInitialize);
-            invokeInvokeEvent = new InvokeHandler_1(invokeEvent);
-            invokeMoveToFront = new InvokeHandler_2(moveToFront);
-            invokeSendExplorerCommand = new InvokeHandler_ExplorerCommand_0(onSendExplorerCommand);
+            invokeConnectRemote = new ConnectRemoteHandler(connectRemoteInitialize);
+            invokeInvokeEvent = new InvokeEventHandler(invokeEvent);
+            invokeMoveToFront = new MoveToFrontHandler(moveToFront);
+            invokeSendExplorerCommand = new SendExplorerCommandHandler(onSendExplorerCommand);
 
             //Ensure that the control's underlying window handle is created.
             //This is necesary because we're going to use Invoke to call
@@ -910,7 +910,7 @@ namespace QuadaRen
                 evt(this, EventArgs.Empty);
         }
 
-        private InvokeHandler_ExplorerCommand_0 invokeSendExplorerCommand;
+        private SendExplorerCommandHandler invokeSendExplorerCommand;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void onSendExplorerCommand(ExplorerCommandEventArgs e)
@@ -963,7 +963,7 @@ namespace QuadaRen
                             //we will use an async worker thread and return right away from
                             //if the active thread is requesting the connection or the client
                             //has gone away.
-                            mDummyRemoteServerProcess();
+                            useDummyRemoteServer();
                             sIsCreatingRemoteConnection = true;
                             invokeConnectRemote.BeginInvoke(connectRemoteComplete, null);
                         }
@@ -1045,12 +1045,12 @@ namespace QuadaRen
                     notifyConnectionStateChanged();
                 }
                 else
-                    mDummyRemoteServerProcess();
+                    useDummyRemoteServer();
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void mDummyRemoteServerProcess()
+        private void useDummyRemoteServer()
         {
             if (!(sRemoteServer is NullText2GoServer))
             {
@@ -1214,7 +1214,7 @@ namespace QuadaRen
         //This delegate is called by the remote object when it wants the client to popup its dialog
         //in front of all other windows, e.g. status tab gets spoken text has been processed and
         //calls back to the client.
-        private InvokeHandler_2 invokeMoveToFront = null;
+        private MoveToFrontHandler invokeMoveToFront = null;
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void moveToFront(string dialogName)
         {
@@ -1228,7 +1228,7 @@ namespace QuadaRen
             bool isConnected = this.IsConnected;
         }
 
-        private InvokeHandler_0 invokeConnectRemote = null;
-        private InvokeHandler_1 invokeInvokeEvent = null;
+        private ConnectRemoteHandler invokeConnectRemote = null;
+        private InvokeEventHandler invokeInvokeEvent = null;
     }
 }
