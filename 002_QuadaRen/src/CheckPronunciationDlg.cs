@@ -540,7 +540,7 @@ namespace QuadaRen
                 GridUtils.LoadEnumIntoComboBox ( _cmbSortBy, typeof (PronCheckEntrySorter.SortType ), true ) ;
                 _cmbSortBy.SelectedIndex = (int) _sorter.SortBy ;
                 // The box is labelled Ascending and its checked state mirrors IsAscending.
-                _chkDescending.Checked = _sorter.IsAscending ;
+                _chkAscending.Checked = _sorter.IsAscending ;
 
                 // This entry stands in for the selection when nothing with a correction is
                 // selected; the correction controls then edit it instead.
@@ -591,9 +591,8 @@ namespace QuadaRen
                 // Starts with Apply and OK disabled and the cancel button reading Close.
                 CancelCorrectionChanges () ;
 
-                // Despite the handler's name, it listens to the filtered view, whose changed items
-                // may enable Apply.
-                _fm.ItemsChanged += _lm_ItemsChanged ;
+                // The filtered view's changed items may enable Apply.
+                _fm.ItemsChanged += _fm_ItemsChanged ;
 
                 // Built only now, once the grid columns, list model and default entry exist.
                 _wli = new WordListIntegrator ( _localServer, _fm, _grid ) ;
@@ -1325,7 +1324,7 @@ namespace QuadaRen
             /// <summary>
             /// Copies the event's changed items into a typed list for UpdateActionControls.
             /// </summary>
-            void _lm_ItemsChanged ( object sender, ListChangeEventArgs e )
+            void _fm_ItemsChanged ( object sender, ListChangeEventArgs e )
             {
                 var itemsChanged = new List < PronCheckEntry >( e.ChangedItems.Count ) ;
                 foreach ( PronCheckEntry entryChanged in e.ChangedItems )
@@ -1498,12 +1497,12 @@ namespace QuadaRen
             /// </summary>
             void UpdateWordCounts ()
             {
+                int amendedCount = 0 ;
                 int correctCount = 0 ;
-                int newCount = 0 ;
                 int misspeltCount = 0 ;
                 int correctSpellCount = 0 ;
                 int foreignCount = 0 ;
-                int invalidCount = 0 ;
+                int newCount = 0 ;
 
                 string currentDictionaryId = _filter.DictionaryFilter ;
                 bool filteringByDictionary = !String.IsNullOrEmpty ( currentDictionaryId ) ;
@@ -1517,7 +1516,7 @@ namespace QuadaRen
                         // even while filtering.
                         if ( !filteringByDictionary || entry.Correction == null || entry.Correction.ParentCollection.Id == currentDictionaryId )
                         {
-                            ++correctCount ;
+                            ++amendedCount ;
                         }
                         else
                         {
@@ -1530,7 +1529,7 @@ namespace QuadaRen
                         break;
 
                     case PronCheckState.CorrectPron:
-                        ++newCount ;
+                        ++correctCount ;
                         break;
 
                     case PronCheckState.Misspelt:
@@ -1538,17 +1537,17 @@ namespace QuadaRen
                         break ;
 
                     case PronCheckState.New:
-                        ++invalidCount ;
+                        ++newCount ;
                         break ;
                     }
                 }
 
-                _slabelPronCorrectWords.Text = newCount.ToString () ;
-                _slabelPronAmendedWords.Text = correctCount.ToString () ;
+                _slabelPronCorrectWords.Text = correctCount.ToString () ;
+                _slabelPronAmendedWords.Text = amendedCount.ToString () ;
                 _slabelIncorrectWords.Text = misspeltCount.ToString () ;
                 _slabelCorrectSpellingCount.Text = correctSpellCount.ToString () ;
                 // Total is all entries minus New ones and corrections from other dictionaries.
-                _lblPronTotalFilteredCount.Text = ( _lm.Count - invalidCount - foreignCount ).ToString () ;
+                _lblPronTotalFilteredCount.Text = ( _lm.Count - newCount - foreignCount ).ToString () ;
             }
 
             /// <summary>
@@ -1991,7 +1990,7 @@ namespace QuadaRen
             /// </summary>
             void ChangeSortDirection ( object sender, EventArgs e )
             {
-                _sorter.IsAscending = _chkDescending.Checked ;
+                _sorter.IsAscending = _chkAscending.Checked ;
             }
 
             /// <summary>
@@ -2076,7 +2075,7 @@ namespace QuadaRen
             PronunciationGrid _grid ;
             ComboBox _cmbSortBy ;
             Label _lblSortBy ;
-            CheckBox _chkDescending ;
+            CheckBox _chkAscending ;
             Label _slabelIncorrectWords ;
             Label _lblTotal ;
             Label _lblPronTotalFilteredCount ;
@@ -2123,7 +2122,7 @@ namespace QuadaRen
                 _cmbPluralFormMatch = new ComboBox () ;
                 _cmbSortBy = new ComboBox () ;
                 _lblSortBy = new Label () ;
-                _chkDescending = new CheckBox () ;
+                _chkAscending = new CheckBox () ;
                 _grid = new PronunciationGrid () ;
                 _grpShow.SuspendLayout () ;
                 _grpVoice.SuspendLayout () ;
@@ -2505,17 +2504,17 @@ namespace QuadaRen
                 _lblSortBy.TabIndex = 7 ;
                 _lblSortBy.Text = "Sort" ;
                 //
-                // _chkDescending
+                // _chkAscending
                 //
-                _chkDescending.Anchor = AnchorStyles.Bottom | AnchorStyles.Right ;
-                _chkDescending.AutoSize = true ;
-                _chkDescending.Location = new Point ( 300, 548 ) ;
-                _chkDescending.Name = "_chkDescending" ;
-                _chkDescending.Size = new Size ( 76, 17 ) ;
-                _chkDescending.TabIndex = 9 ;
-                _chkDescending.Text = "Ascending" ;
-                _chkDescending.UseVisualStyleBackColor = true ;
-                _chkDescending.CheckedChanged += ChangeSortDirection ;
+                _chkAscending.Anchor = AnchorStyles.Bottom | AnchorStyles.Right ;
+                _chkAscending.AutoSize = true ;
+                _chkAscending.Location = new Point ( 300, 548 ) ;
+                _chkAscending.Name = "_chkAscending" ;
+                _chkAscending.Size = new Size ( 76, 17 ) ;
+                _chkAscending.TabIndex = 9 ;
+                _chkAscending.Text = "Ascending" ;
+                _chkAscending.UseVisualStyleBackColor = true ;
+                _chkAscending.CheckedChanged += ChangeSortDirection ;
                 //
                 // _grid
                 //
@@ -2540,7 +2539,7 @@ namespace QuadaRen
                 // layout offsets computed at run time use the live sizes.
                 ClientSize = new Size ( 774, 578 ) ;
                 Controls.Add ( _btnInsert ) ;
-                Controls.Add ( _chkDescending ) ;
+                Controls.Add ( _chkAscending ) ;
                 Controls.Add ( _lblSortBy ) ;
                 Controls.Add ( _cmbSortBy ) ;
                 Controls.Add ( _grid ) ;

@@ -233,13 +233,13 @@ namespace QuadaRen
         {
             // True marks the sample as the text being spoken; refreshIsSpeakingUI reads the flag
             // when the server reports a change.
-            m_SpeakingReplaceResult = true;
+            m_SpeakingSample = true;
             speak(txtSample.Text); // listen for event IsSpeakingChanged to know when finish
         }
 
-        private void btnSerifResultSpeak_Click(object sender, System.EventArgs e)
+        private void btnResultSpeak_Click(object sender, System.EventArgs e)
         {
-            m_SpeakingReplaceResult = false;
+            m_SpeakingSample = false;
             speak(txtResult.Text); // listen for event IsSpeakingChanged to know when finish
         }
 
@@ -273,7 +273,7 @@ namespace QuadaRen
         {
             if (m_localServer.IsSpeaking)
             {
-                if (m_SpeakingReplaceResult) // turn on Sample Speaking
+                if (m_SpeakingSample) // turn on Sample Speaking
                 {
                     btnSampleSpeak.Image = QuadaRen.Properties.Resources.STOCK_MEDIA_STOP;
                     toolTip1.SetToolTip(btnSampleSpeak, QuadaRen.Properties.Resources.szgwt);
@@ -474,7 +474,7 @@ namespace QuadaRen
             {
                 // Every 50 ms tick widens the form by 40 and clamps it at the larger width. From
                 // 463, eight ticks reach 783 and a ninth clamps to 788, which stops the timer.
-                this.Width = System.Math.Min(this.Width + 40, cBiggerWidth);
+                this.Width = System.Math.Min(this.Width + cExpandMove, cBiggerWidth);
                 if (this.Width == cBiggerWidth)
                     timerExpand.Enabled = false;
             }
@@ -482,7 +482,7 @@ namespace QuadaRen
             {
                 // Narrowing works the same way with a floor at the smaller width. A click in the
                 // middle of an animation reverses direction from the current width.
-                this.Width = System.Math.Max(this.Width - 40, cSmallerWidth);
+                this.Width = System.Math.Max(this.Width - cExpandMove, cSmallerWidth);
                 if (this.Width == cSmallerWidth)
                     timerExpand.Enabled = false;
             }
@@ -920,7 +920,7 @@ namespace QuadaRen
             this.btnResultSpeak.Size = new System.Drawing.Size(23, 23);
             this.btnResultSpeak.TabIndex = 20;
             this.btnResultSpeak.UseVisualStyleBackColor = true;
-            this.btnResultSpeak.Click += new System.EventHandler(this.btnSerifResultSpeak_Click);
+            this.btnResultSpeak.Click += new System.EventHandler(this.btnResultSpeak_Click);
             // 
             // btnSampleSpeak
             // 
@@ -1020,7 +1020,7 @@ namespace QuadaRen
         /// <summary>
         /// Decides which speak button becomes the stop button while speech is in progress.
         /// </summary>
-        private bool m_SpeakingReplaceResult;
+        private bool m_SpeakingSample;
         /// <summary>
         /// Set by isModifiedListener and cleared after a successful save; together with m_newRule
         /// it decides whether saving is allowed.

@@ -60,7 +60,7 @@ namespace QuadaRen
 		private Label labelVersion;
 		private Label labelLanguage;
 		private Label labelDomain;
-		private Label labelCuthor;
+		private Label labelAuthor;
 		private Label labelDomainCaption;
 		private Label labelLanguageCaption;
 		private GroupBox groupBoxDetails;
@@ -69,7 +69,7 @@ namespace QuadaRen
 		private Button buttonAdd;
 		private Button buttonEditEntries;
 		private Button buttonDelete;
-		private Label labelCuses;
+		private Label labelUses;
 		private Label labelUsesCaption;
 		#endregion
 
@@ -123,11 +123,11 @@ namespace QuadaRen
 			this.labelVersion = new Label();
 			this.labelLanguage = new Label();
 			this.labelDomain = new Label();
-			this.labelCuthor = new Label();
+			this.labelAuthor = new Label();
 			this.labelDomainCaption = new Label();
 			this.labelLanguageCaption = new Label();
 			this.groupBoxDetails = new GroupBox();
-			this.labelCuses = new Label();
+			this.labelUses = new Label();
 			this.labelUsesCaption = new Label();
 			this.toolTip = new ToolTip(this.components);
 			this.buttonEditDetails = new Button();
@@ -320,14 +320,14 @@ namespace QuadaRen
 			this.labelDomain.TabIndex = 11;
 			this.labelDomain.Text = string.Empty;
 			// 
-			// labelCuthor
+			// labelAuthor
 			// 
-			this.labelCuthor.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-			this.labelCuthor.Location = new Point(74, 44);
-			this.labelCuthor.Name = "labelCuthor";
-			this.labelCuthor.Size = new Size(356, 13);
-			this.labelCuthor.TabIndex = 10;
-			this.labelCuthor.Text = string.Empty;
+			this.labelAuthor.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+			this.labelAuthor.Location = new Point(74, 44);
+			this.labelAuthor.Name = "labelAuthor";
+			this.labelAuthor.Size = new Size(356, 13);
+			this.labelAuthor.TabIndex = 10;
+			this.labelAuthor.Text = string.Empty;
 			// 
 			// labelDomainCaption
 			// 
@@ -352,14 +352,14 @@ namespace QuadaRen
 			// groupBoxDetails
 			// 
 			this.groupBoxDetails.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			this.groupBoxDetails.Controls.Add(this.labelCuses);
+			this.groupBoxDetails.Controls.Add(this.labelUses);
 			this.groupBoxDetails.Controls.Add(this.labelUsesCaption);
 			this.groupBoxDetails.Controls.Add(this.labelVersion);
 			this.groupBoxDetails.Controls.Add(this.labelLastUpdate);
 			this.groupBoxDetails.Controls.Add(this.labelId);
 			this.groupBoxDetails.Controls.Add(this.labelLanguage);
 			this.groupBoxDetails.Controls.Add(this.labelDomain);
-			this.groupBoxDetails.Controls.Add(this.labelCuthor);
+			this.groupBoxDetails.Controls.Add(this.labelAuthor);
 			this.groupBoxDetails.Controls.Add(this.labelDomainCaption);
 			this.groupBoxDetails.Controls.Add(this.labelLanguageCaption);
 			this.groupBoxDetails.Controls.Add(this.labelAuthorCaption);
@@ -377,14 +377,14 @@ namespace QuadaRen
 			this.groupBoxDetails.TabStop = false;
 			this.groupBoxDetails.Text = "Details";
 			// 
-			// labelCuses
+			// labelUses
 			// 
-			this.labelCuses.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-			this.labelCuses.Location = new Point(373, 26);
-			this.labelCuses.Name = "labelCuses";
-			this.labelCuses.Size = new Size(57, 13);
-			this.labelCuses.TabIndex = 17;
-			this.labelCuses.Text = string.Empty;
+			this.labelUses.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+			this.labelUses.Location = new Point(373, 26);
+			this.labelUses.Name = "labelUses";
+			this.labelUses.Size = new Size(57, 13);
+			this.labelUses.TabIndex = 17;
+			this.labelUses.Text = string.Empty;
 			// 
 			// labelUsesCaption
 			// 
@@ -409,7 +409,7 @@ namespace QuadaRen
 			this.buttonEditDetails.TextAlign = ContentAlignment.MiddleLeft;
 			this.buttonEditDetails.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.buttonEditDetails.UseVisualStyleBackColor = true;
-			this.buttonEditDetails.Click += new EventHandler(this.OnAddOrEditDetails);
+			this.buttonEditDetails.Click += new EventHandler(this.OnEditDetails);
 			// 
 			// buttonAdd
 			// 
@@ -424,7 +424,7 @@ namespace QuadaRen
 			this.buttonAdd.TextAlign = ContentAlignment.MiddleLeft;
 			this.buttonAdd.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.buttonAdd.UseVisualStyleBackColor = true;
-			this.buttonAdd.Click += new EventHandler(this.OnAddOrEditEntries);
+			this.buttonAdd.Click += new EventHandler(this.OnAdd);
 			// 
 			// buttonEditEntries
 			// 
@@ -590,9 +590,9 @@ namespace QuadaRen
 			{
 				toolTip.RemoveAll();
 				labelCollectionName.Text = string.Empty;
-				labelCuses.Text = string.Empty;
+				labelUses.Text = string.Empty;
 				labelCollectionDescription.Text = string.Empty;
-				labelCuthor.Text = string.Empty;
+				labelAuthor.Text = string.Empty;
 				labelDomain.Text = string.Empty;
 				labelLanguage.Text = string.Empty;
 				labelLastUpdate.Text = string.Empty;
@@ -602,13 +602,13 @@ namespace QuadaRen
 			else
 			{
 				labelCollectionName.Text = collection.Name;
-				labelCuses.Text = collection.EntryCount.ToString();
+				labelUses.Text = collection.EntryCount.ToString();
 				toolTip.SetToolTip(labelCollectionName, labelCollectionName.Text);
 				labelCollectionDescription.Text = collection.Description;
 				toolTip.SetToolTip(labelCollectionDescription, labelCollectionDescription.Text);
 				toolTip.SetToolTip(labelCollectionDescription, labelCollectionDescription.Text);
-				labelCuthor.Text = collection.Author;
-				toolTip.SetToolTip(labelCuthor, labelCuthor.Text);
+				labelAuthor.Text = collection.Author;
+				toolTip.SetToolTip(labelAuthor, labelAuthor.Text);
 				labelDomain.Text = collection.Domain;
 				toolTip.SetToolTip(labelDomain, labelDomain.Text);
 				labelLanguage.Text = collection.Language;
@@ -799,12 +799,12 @@ namespace QuadaRen
 		}
 		#endregion
 
-		#region OnAddOrEditDetails()
+		#region OnEditDetails()
 		/// <summary>
 		/// The dialog edits the selected collection in place. Invalidate then repaints the list so
 		/// a changed name shows, and the details are redrawn.
 		/// </summary>
-		private void OnAddOrEditDetails(object sender, EventArgs args)
+		private void OnEditDetails(object sender, EventArgs args)
 		{
 			var tmpCol = SelectedCollection;
 			if ((tmpCol == null) || !tmpCol.IsEditable)
@@ -816,8 +816,8 @@ namespace QuadaRen
 		}
 		#endregion
 
-		#region OnAddOrEditEntries()
-		private void OnAddOrEditEntries(object sender, EventArgs args)
+		#region OnAdd()
+		private void OnAdd(object sender, EventArgs args)
 		{
 			//open new form
 			var tmpNewCollection = transformLibrary.AddNewCollection();
