@@ -120,8 +120,7 @@ namespace Text2GoLib
 			{
 				// The default covers a missing value; a present value must be a DWORD, since it is
 				// unboxed straight to int.
-				int retVal = (int)registryKey.GetValue(valueName, defaultValue);
-				return retVal;
+				return (int)registryKey.GetValue(valueName, defaultValue);
 			}
 
 			return defaultValue;
@@ -145,8 +144,7 @@ namespace Text2GoLib
             using (RegistryKey registryKey = getReadOnlyText2GoCurrentUserRegistryKey())
             if (registryKey != null)
             {
-                int retVal = (int)registryKey.GetValue(valueName, defaultValue);
-                return retVal;
+                return (int)registryKey.GetValue(valueName, defaultValue);
             }
 
             return defaultValue;

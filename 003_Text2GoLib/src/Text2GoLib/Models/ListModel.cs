@@ -417,12 +417,12 @@ namespace Text2GoLib.Models
         {
             // Enumerators come straight from the inner list, so changing the ListModel during a
             // foreach makes the next MoveNext throw.
-            return (IEnumerator)_items.GetEnumerator();
+            return _items.GetEnumerator();
         }
 
         public IEnumerator<T> GetEnumerator()
         {
-            return (IEnumerator<T>)_items.GetEnumerator();
+            return _items.GetEnumerator();
         }
 
         public override object InitializeLifetimeService()

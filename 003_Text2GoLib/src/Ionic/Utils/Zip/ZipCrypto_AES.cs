@@ -16,8 +16,8 @@ namespace Ionic.Utils.Zip
         private void CreateCipher()
         {
             _cipher = new RijndaelManaged();
-            _cipher.KeySize = 192; // or 256
-            _cipher.BlockSize = 128;
+            _cipher.KeySize = ZipConstants.AesKeySize; // or 256
+            _cipher.BlockSize = ZipConstants.AesBlockSize;
             _cipher.Mode = CipherMode.CBC;
             _cipher.Padding = PaddingMode.PKCS7;
         }
