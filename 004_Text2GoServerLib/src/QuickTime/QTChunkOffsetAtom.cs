@@ -68,7 +68,7 @@ namespace QuickTime
 			chunkOffsets = new List<long>((int) numEntries);
 
 			for (int ix = 0; ix < numEntries; ix++)
-				chunkOffsets.Add( Is64bit() ? (long)reader.ReadUInt64() : (long)reader.ReadUInt32() );
+				chunkOffsets.Add( Is64bit() ? (long)reader.ReadUInt64() : reader.ReadUInt32() );
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -98,7 +98,7 @@ namespace QuickTime
 
                 if (timeInMSecs < chunkDurationInMSecs)
                 {
-                    numSamples += (long)Math.Round((double)timeInMSecs / (samp.Duration * 1000.0 / (double)TimeScale));
+                    numSamples += (long)Math.Round(timeInMSecs / (samp.Duration * 1000.0 / TimeScale));
                     break;
                 }
                 
@@ -126,7 +126,7 @@ namespace QuickTime
                         break;
                     }
                     sampleChunk += (int)total;
-                    sampleIndex -= (long)total * (long)samplesPerChunk;
+                    sampleIndex -= (long)total * samplesPerChunk;
                 }
                 else
                 {

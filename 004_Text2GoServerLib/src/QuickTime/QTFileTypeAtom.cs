@@ -40,12 +40,12 @@ namespace QuickTime
 			// The major brand is M4A, and the compatible list repeats it, then adds M4P, M4B and a
 			// zero entry, giving the four brands that CalculateNewLength sizes for.
 			major = QTAtomType.StringToType("M4A ");
-			minor = (uint)0;
+			minor = 0;
 			compatible.Clear();
 			compatible.Add(major);
 			compatible.Add(QTAtomType.StringToType("M4P "));
 			compatible.Add(QTAtomType.StringToType("M4B "));
-			compatible.Add((uint)0);
+			compatible.Add(0);
 		}
 
 		public uint MajorBrand
@@ -94,7 +94,7 @@ namespace QuickTime
 			StringBuilder info = new StringBuilder();
 			info.AppendFormat("  {0}\n", QTFileTypeAtomType.Id);
 			info.AppendFormat("  Major Type:  {0}\n", QTAtomType.TypeToString(major));
-			info.AppendFormat("  Minor Version: {0}\n", Convert.ToString((long)minor, 16));
+			info.AppendFormat("  Minor Version: {0}\n", Convert.ToString(minor, 16));
 			foreach (uint type in compatible)
 				info.AppendFormat("  Compatible Type: {0}\n", QTAtomType.TypeToString(type));
 			return info.ToString();

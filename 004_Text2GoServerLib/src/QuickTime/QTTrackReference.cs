@@ -32,9 +32,7 @@ public class QTTrackReference
         }
         
         // create track reference item
-        QTTrackReference trackRef = new QTTrackReference(type, trackIds);
-
-        return trackRef;
+        return new QTTrackReference(type, trackIds);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -53,17 +53,16 @@ namespace QuickTime
 			uint typeId = reader.ReadUInt32();
 
 			bool isLengthToEndOfFile = false;
-			long len = (long) length;
-			if (len <= 1 && len >= 0)
+			if (length <= 1 && length >= 0)
 			{
-				if (len == 0)
+				if (length == 0)
 				{
 					// Example: a header at position 1000 in a 5000-byte file takes length 4000,
 					// the rest of the file.
 					length = reader.Length - position;
 					isLengthToEndOfFile = true;
 				}
-				else if (len == 1)
+				else if (length == 1)
 				{
 					// Extended form: the real size is the 64-bit value after the type code, so
 					// this header takes 16 bytes instead of 8.

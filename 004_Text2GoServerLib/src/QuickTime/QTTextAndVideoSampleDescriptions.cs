@@ -149,8 +149,7 @@ namespace QuickTime {
     public class QTVideoSampleDescription : QTSampleDescription {
         /// <summary>
         /// WriteData emits 70 bytes (2+2+4+4+4+2+2+4+4+4+2+32+2+2), leaving the same 16 outside the
-        /// fields as the text description. The literal 86 in the second constructor must track this
-        /// value.
+        /// fields as the text description.
         /// </summary>
         private const uint ExtraLength = 86;
         /// <summary>
@@ -173,11 +172,7 @@ namespace QuickTime {
         public string CompressorName { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return compressorName; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { compressorName = value; } }
         public ushort Depth { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return depth; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set { depth = value; } }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public QTVideoSampleDescription(ulong length, uint typeId, ushort referenceId) : base(length, typeId, referenceId) { }
-        /// <summary>
-        /// Passes 86 directly instead of ExtraLength, so the literal and the constant must be
-        /// changed together.
-        /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public QTVideoSampleDescription(string type, ushort referenceId) : this(86 /*ExtraLength*/,
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public QTVideoSampleDescription(string type, ushort referenceId) : this(QTVideoSampleDescription.ExtraLength,
             QTAtomType.StringToType(type), referenceId) { }
 
         /// <summary>
