@@ -81,7 +81,7 @@ namespace Text2GoServerLib
         /// Fires after 5000 ms on a thread-pool thread; its handler stops it and reruns startExport
         /// if an export is still pending, giving one retry per start.
         /// </summary>
-        private System.Timers.Timer updateerTimer = new System.Timers.Timer(5000);
+        private System.Timers.Timer updateTimer = new System.Timers.Timer(5000);
 
         /// <summary>
         /// Read only by the state property: with no application loaded, false means NotAvailable
@@ -93,7 +93,7 @@ namespace Text2GoServerLib
         /// Bound to loadiTunesApp in the constructor and run with BeginInvoke, so creating the
         /// iTunes application never blocks the caller.
         /// </summary>
-        private ITunesAppFactory somethingHappenedWhileiTunesWasLoading;
+        private ITunesAppFactory iTunesLoader;
 
         private delegate iTunesAppClass ITunesAppFactory();
 
@@ -105,8 +105,8 @@ namespace Text2GoServerLib
         {
             // Both are wired here so the timer handler and the load delegate exist before any
             // other member runs.
-            updateerTimer.Elapsed += new System.Timers.ElapsedEventHandler(updateTimer_Elapsed);
-            somethingHappenedWhileiTunesWasLoading = new ITunesAppFactory(loadiTunesApp);
+            updateTimer.Elapsed += new System.Timers.ElapsedEventHandler(updateTimer_Elapsed);
+            iTunesLoader = new ITunesAppFactory(loadiTunesApp);
         }
 
         /// <summary>
@@ -535,7 +535,7 @@ namespace Text2GoServerLib
         {
             // Stopping first makes each start a single retry; startExport runs only while an
             // export is still pending.
-            updateerTimer.Stop();
+            updateTimer.Stop();
             if (IsImporting)
                 startExport();
         }
@@ -566,7 +566,7 @@ namespace Text2GoServerLib
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void addTrackToPlayList1(IITTrack track, string playListName)
+        private void addTrackToPlayList(IITTrack track, string playListName)
         {
             // The playlist is found in the Text2Go folder or created there; if both fail the track
             // is not added anywhere.
@@ -803,9 +803,9 @@ namespace Text2GoServerLib
                 if (iTunes == null && iTunesLoading == false)
                 {
                     iTunesLoading = true;
-                    // The load runs on a thread-pool thread, and itunseDoneLoading receives its
+                    // The load runs on a thread-pool thread, and iTunesDoneLoading receives its
                     // result.
-                    somethingHappenedWhileiTunesWasLoading.BeginInvoke(itunseDoneLoading, null);
+                    iTunesLoader.BeginInvoke(iTunesDoneLoading, null);
                 }
                 else
                 	return iTunes;
@@ -817,7 +817,7 @@ namespace Text2GoServerLib
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void itunseDoneLoading(IAsyncResult ar)
+        private void iTunesDoneLoading(IAsyncResult ar)
         {
             lock (this)
             {
@@ -827,7 +827,7 @@ namespace Text2GoServerLib
                     // the exporter stuck in Loading; iTunes stays null and the next availability
                     // query starts another load.
                     iTunesLoading = false;
-                    iTunes = somethingHappenedWhileiTunesWasLoading.EndInvoke(ar);
+                    iTunes = iTunesLoader.EndInvoke(ar);
                 }
                 catch(Exception e)
                 {
@@ -839,7 +839,7 @@ namespace Text2GoServerLib
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void iTUnesShuttingDown()
+        private void iTunesShuttingDown()
         {
             releaseiTunes();
             raiseExporterAvailibilityChanged();

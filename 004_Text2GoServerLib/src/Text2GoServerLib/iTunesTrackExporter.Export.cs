@@ -29,7 +29,7 @@ namespace Text2GoServerLib
             }
             app.COMCallsDisabled += iTunes_COMCallsDisabled;
             app.COMCallsEnabled += iTunes_COMCallsEnabled;
-            app.Quitting += iTUnesShuttingDown;
+            app.Quitting += iTunesShuttingDown;
             return app;
         }
 
@@ -37,12 +37,12 @@ namespace Text2GoServerLib
         {
             lock (this)
             {
-                updateerTimer.Stop();
+                updateTimer.Stop();
                 if (iTunes == null)
                     return;
                 iTunes.COMCallsDisabled -= iTunes_COMCallsDisabled;
                 iTunes.COMCallsEnabled -= iTunes_COMCallsEnabled;
-                iTunes.Quitting -= iTUnesShuttingDown;
+                iTunes.Quitting -= iTunesShuttingDown;
                 iTunes = null;
                 originalEncoder = null;
                 convertOperation = null;
@@ -67,7 +67,7 @@ namespace Text2GoServerLib
                     }
                     if (!loaded || convertOperation.InProgress)
                     {
-                        updateerTimer.Start();
+                        updateTimer.Start();
                         return;
                     }
                     restoreOriginalEncoder();
@@ -82,7 +82,7 @@ namespace Text2GoServerLib
                         track.Artist = tempTrackDocToExport.Author;
                         track.Genre = tempTrackDocToExport.Genre;
                         tempTrackDocToExport.ITunesTrackDatabaseId = track.TrackDatabaseID;
-                        addTrackToPlayList1(track, tempTrackDocToExport.TargetPlayList.Name);
+                        addTrackToPlayList(track, tempTrackDocToExport.TargetPlayList.Name);
                         updateAndMoveTrackIntoPlayList(tempTrackDocToExport);
                     }
                 }
@@ -100,7 +100,7 @@ namespace Text2GoServerLib
         {
             lock (this)
             {
-                updateerTimer.Stop();
+                updateTimer.Stop();
                 if (iTunes != null)
                     restoreOriginalEncoder();
                 convertOperation = null;
