@@ -29,7 +29,7 @@ namespace AppConfig
             {
                 // Opening the roaming and local user configuration makes a corrupt user file fail
                 // here as a ConfigurationErrorsException, which carries the file name to delete.
-                Configuration config = ConfigurationManager.OpenExeConfiguration(
+                ConfigurationManager.OpenExeConfiguration(
                     ConfigurationUserLevel.PerUserRoamingAndLocal);
                 InitializeSettings();
                 return;

@@ -53,20 +53,20 @@ namespace Decompression
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int Inflate(int blockSize)
+		public int Inflate(int windowBits)
 		{
 			// Always builds a fresh BlockState, dropping any earlier one, then returns the code
 			// from LaYf5GTOj; InflateDefault passes 15 as the argument.
 			blockState = new BlockState();
-			return blockState.LaYf5GTOj(this, blockSize);
+			return blockState.LaYf5GTOj(this, windowBits);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int Resume(int run)
+		public int Resume(int flush)
 		{
 			if (blockState == null)
 				return StreamError;
-			return (blockState.gq(this, run));
+			return (blockState.gq(this, flush));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -94,27 +94,27 @@ namespace Decompression
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int SetDictionary(byte[] buf, int off)
+		public int SetDictionary(byte[] dictionary, int length)
 		{
 			if (blockState == null)
 				return StreamError;
-			return blockState.U69ne57R3(this, buf, off);
+			return blockState.U69ne57R3(this, dictionary, length);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int InitializeWindowDefault(int small)
+		public int InitializeWindowDefault(int compressionLevel)
 		{
-			return InitializeWindow(small, MaxWindowBits);
+			return InitializeWindow(compressionLevel, MaxWindowBits);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int InitializeWindow(int small, int verbosity)
+		public int InitializeWindow(int compressionLevel, int windowBits)
 		{
 
 			// Like Inflate, this replaces any existing WindowState; InitializeWindowDefault passes
 			// MaxWindowBits, which is 15, as the second argument.
 			windowState = new WindowState();
-			return windowState.H7J26C1rn(this, small, verbosity);
+			return windowState.H7J26C1rn(this, compressionLevel, windowBits);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -142,23 +142,23 @@ namespace Decompression
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int ProcessWindowBlock(int low_level, int high_level)
+		public int ProcessWindowBlock(int compressionLevel, int strategy)
 		{
 
 			if (windowState != null)
 			{
-				return windowState.XL34kIVp8(this, low_level, high_level);
+				return windowState.XL34kIVp8(this, compressionLevel, strategy);
 			}
 			else
 				return StreamError;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public int SetWindowDictionary(byte[] buf, int off)
+		public int SetWindowDictionary(byte[] dictionary, int length)
 		{
 			if (windowState != null)
 			{
-				return windowState.mUOWZTIUR(this, buf, off);
+				return windowState.mUOWZTIUR(this, dictionary, length);
 			}
 			else
 				return StreamError;

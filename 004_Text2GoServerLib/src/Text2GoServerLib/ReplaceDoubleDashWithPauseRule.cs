@@ -34,73 +34,73 @@ namespace Text2GoServerLib
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void process(Text2GoDoc doc)
         {
-            string ls = doc.LastTextAdded;
-            int ins = ls.IndexOf('-');
-            string cs = Strings.PayloadLoader.LoadDecryptedString(64774);
+            string remainder = doc.LastTextAdded;
+            int dashIndex = remainder.IndexOf('-');
+            string pauseChars = Strings.PayloadLoader.LoadDecryptedString(64774);
             // sb stays null until the first replacement, and that is the signal to leave the
             // document untouched.
             StringBuilder sb = null;
 
             // A dash in the last position has nothing after it, so it ends the scan.
-            while (ins != -1 && ins < ls.Length - 1)
+            while (dashIndex != -1 && dashIndex < remainder.Length - 1)
             {
-                int ss = ins + 1;
-                char c = ls[ss];
-                bool bs = false;
+                int runEnd = dashIndex + 1;
+                char c = remainder[runEnd];
+                bool hasSecondDash = false;
 
-                // The loop walks the run of characters that belong to the loaded set. bs records
+                // The loop walks the run of characters that belong to the loaded set. hasSecondDash records
                 // whether another dash appears within that run.
-                while (cs.IndexOf(c) != -1)
+                while (pauseChars.IndexOf(c) != -1)
                 {
                     if (c == '-')
-                        bs = true;
+                        hasSecondDash = true;
 
-                    ss++;
+                    runEnd++;
 
                     // Stops at the end of the string, so a run that reaches the end does not index
                     // past it.
-                    if (ss == ls.Length)
+                    if (runEnd == remainder.Length)
                         break;
 
-                    c = ls[ss];
+                    c = remainder[runEnd];
                 }
 
-                if (bs)
+                if (hasSecondDash)
                 {
                     if (sb == null)
                         sb = new StringBuilder();
 
-                    // s is the text before the dash in the current remainder. After the first
+                    // textBeforeDash is the text before the dash in the current remainder. After the first
                     // replacement, that remainder begins just after the previous run.
-                    string s = ls.Substring(0, ins);
-                    sb.Append(s);
+                    string textBeforeDash = remainder.Substring(0, dashIndex);
+                    sb.Append(textBeforeDash);
 
                     // If the loaded set contains the dash, "Wait--then" becomes "Wait, then":
                     // "Wait" is not punctuated, so it gets a comma.
-                    if (!StringUtilities.isSentencePunctuated(s))
+                    if (!StringUtilities.isSentencePunctuated(textBeforeDash))
                         sb.Append(',');
 
                     sb.Append(' ');
 
                     // If the run reaches the end of the string, nothing is left to append.
-                    if (ss == ls.Length)
+                    if (runEnd == remainder.Length)
                     {
-                        ls = string.Empty;
+                        remainder = string.Empty;
                         break;
                     }
 
                     // The remainder restarts just after the run, so the next search begins from
                     // its start.
-                    ls = ls.Substring(ss);
-                    ins = ls.IndexOf('-');
+                    remainder = remainder.Substring(runEnd);
+                    dashIndex = remainder.IndexOf('-');
                 }
                 else
-                    ins = ls.IndexOf('-', ins + 1);
+                    dashIndex = remainder.IndexOf('-', dashIndex + 1);
             }
 
             if (sb != null)
             {
-                sb.Append(ls);
+                sb.Append(remainder);
 
                 // Replaces the last entry in the document's text list, which is where the rule
                 // expects LastTextAdded to come from.

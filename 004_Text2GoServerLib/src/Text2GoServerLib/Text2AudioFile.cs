@@ -109,7 +109,7 @@ namespace Text2GoServerLib
 				mFileWriterConfig = new Yeti.MMedia.Mp3.Mp3WriterConfig(new WaveFormat(format.SamplesPerSec, format.BitsPerSample, format.Channels));
 
 				//Set up the bitrate according to settings:
-				mFileWriterConfig.Mp3Config.format.lhv1.dwBitrate = (uint)AppConfig.SettingsProvider.GetInstance().GetSettings().MP3AudioQuality / 2 * (uint)format.Channels;
+				mFileWriterConfig.Mp3Config.format.lhv1.dwBitrate = AppConfig.SettingsProvider.GetInstance().GetSettings().MP3AudioQuality / 2 * (uint)format.Channels;
 				// The bitrate on the line above must already be in the config, because this
 				// creates the first writer from it. The quality setting is halved and then
 				// multiplied by the channel count, so 128 gives 64 for mono and 128 for stereo.
@@ -220,7 +220,7 @@ namespace Text2GoServerLib
 						if (mSplitIntoFiles)
 							setFilename(mChapterIndex + 1);
 
-						mChapterPositions.Add(mTotalBytesWritten * 1000 / (long)mBitRate);
+						mChapterPositions.Add(mTotalBytesWritten * 1000 / mBitRate);
 						doNextAsynchronousConversion();
 
 						OnProgressChanged();

@@ -85,19 +85,19 @@ public class Text2Speech : TextConverter
             case SkipDirection.NextSentence:  Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78010), 1);  break;
             
             case SkipDirection.NextParagraph:
-                int skip1 = StringUtilities.FindNextParagraph(currentText, CurrentSentenceStartPos);
+                int sentencesToNextParagraph = StringUtilities.FindNextParagraph(currentText, CurrentSentenceStartPos);
                 
-                if (skip1 > 0) {
-                    Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78030), skip1);
+                if (sentencesToNextParagraph > 0) {
+                    Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78030), sentencesToNextParagraph);
                 }
                 break;
             
             case SkipDirection.PrevSentence:  Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78050), elapsed.TotalSeconds > 2 ? 0 : -1);  break;
             
             case SkipDirection.PrevParagraph:
-                int skip3 = StringUtilities.FindPreviousParagraph(currentText, CurrentSentenceStartPos, elapsed.TotalSeconds > 2 ? 1 : 2);
+                int sentencesToPreviousParagraph = StringUtilities.FindPreviousParagraph(currentText, CurrentSentenceStartPos, elapsed.TotalSeconds > 2 ? 1 : 2);
                 
-                Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78070), skip3);
+                Voice.Skip(Strings.PayloadLoader.LoadDecryptedString(78070), sentencesToPreviousParagraph);
                 break;
         }
         

@@ -29,7 +29,7 @@ namespace TextDocuments
         /// Ignores both options and always returns a new list holding a single chapter built from
         /// an empty string and the full text.
         /// </summary>
-        public List<Text2GoDocChapter> GetChapters(bool firstOption, bool secondOption)
+        public List<Text2GoDocChapter> GetChapters(bool withImages, bool wholeFile)
         {
             List<Text2GoDocChapter> chapters = new List<Text2GoDocChapter>();
             chapters.Add(new Text2GoDocChapter(string.Empty, this.text));

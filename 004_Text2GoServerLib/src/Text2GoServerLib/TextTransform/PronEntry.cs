@@ -124,7 +124,7 @@ namespace Text2GoServerLib.TextTransform
 
             if ((differences & (int)PronEntryDifferences.ParentCollection) == 0)
             {
-                if ((object)this.ParentCollection != (object)other.ParentCollection)
+                if (this.ParentCollection != other.ParentCollection)
                 {
                     differences |= (int)PronEntryDifferences.ParentCollection;
                     isDifferent = true;
@@ -175,7 +175,7 @@ namespace Text2GoServerLib.TextTransform
                 (this.IsCaseSensitive == otherEntry.IsCaseSensitive) &&
                 (this.MatchPlurals == otherEntry.MatchPlurals) &&
                 (this.Type == otherEntry.Type) &&
-                ((object)this.ParentCollection == (object)otherEntry.ParentCollection);
+                (this.ParentCollection == otherEntry.ParentCollection);
         }
 
         public override bool Equals(object obj)

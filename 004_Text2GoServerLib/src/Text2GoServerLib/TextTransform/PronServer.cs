@@ -445,7 +445,7 @@ namespace Text2GoServerLib.TextTransform
 					// the addition skipped, so the pair leaves no log entry. Only the first such
 					// removal is taken.
 					for (int i = 0; i < list.Count; i++) {
-						PronEntry oldPe = list[i].OldEntry as PronEntry;
+						PronEntry oldPe = list[i].OldEntry;
 						if (oldPe.OriginalWord == pe.OriginalWord) {
 							int type = 0;
 							pe.GetFieldDifferences(oldPe, ref type);

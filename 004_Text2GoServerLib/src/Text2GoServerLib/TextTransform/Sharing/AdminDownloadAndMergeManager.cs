@@ -148,7 +148,7 @@ namespace Text2GoServerLib.TextTransform.Sharing
 
          string cleanupChangelogFilename = Path.GetFileName(languageTransforms.TextCleanupRuleLibraries.GetTransformCollectionPathname(new TextCleanupRules() { Name = "Temp" }));
 
-         bool attemptToUpdatePassoloOnTriviality = false;
+         bool reviewedFileWasEdited = false;
          string destinationFolder = Path.GetDirectoryName(localZipFile);
          using (Ionic.Utils.Zip.ZipFile zipFile = new Ionic.Utils.Zip.ZipFile(localZipFile))
          {
@@ -172,7 +172,7 @@ namespace Text2GoServerLib.TextTransform.Sharing
 
                   fileInfo.Refresh();
                   if (fileInfo.LastWriteTime > lastWriteTime)
-                     attemptToUpdatePassoloOnTriviality = true;
+                     reviewedFileWasEdited = true;
                }
 
                // Load combine this list with the main pronLibrary.
@@ -186,7 +186,7 @@ namespace Text2GoServerLib.TextTransform.Sharing
          }
 
 
-         if (attemptToUpdatePassoloOnTriviality)
+         if (reviewedFileWasEdited)
             if (MessageBox.Show(string.Format("Error!  Found trivially different dictionary 'FileList.xml' from {0} ({1}).  Should we try to update the archive?",
                !string.IsNullOrEmpty(contributor.EmailAddress) ? contributor.EmailAddress : "Null E-mail!", contributor.Id),
                Application.ProductName,

@@ -91,8 +91,8 @@ namespace Text2GoServerLib.TextTransform.Sharing
             {
                 return true;
             }
-            bool flag = CreateZipFile(path);
-            if (flag)
+            bool created = CreateZipFile(path);
+            if (created)
             {
                 UpdateEntry entry = new UpdateEntry();
                 entry.Filename = Zip(path);
@@ -104,7 +104,7 @@ namespace Text2GoServerLib.TextTransform.Sharing
                 entry.LastUpdate = info.LastWriteTime;
                 u.Entries.Add(entry);
             }
-            return flag;
+            return created;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -145,15 +145,13 @@ namespace Text2GoServerLib.TextTransform.Sharing
             }
             string currentDirectory = null;
             string zipPathname = Zip(path);
-            bool flag = true;
             currentDirectory = Directory.GetCurrentDirectory();
             // Any earlier zip is deleted first so its old entries are not carried into the new
             // archive.
             FileUtilities.deleteFile(zipPathname);
             using (Ionic.Utils.Zip.ZipFile zip = new Ionic.Utils.Zip.ZipFile(zipPathname))
             {
-                string tempFileFolder = Path.GetTempPath();
-                zip.TempFileFolder = tempFileFolder;
+                zip.TempFileFolder = Path.GetTempPath();
                 // Changing to the source folder and adding by bare name stores the entry without a
                 // folder path. The previous directory is restored after saving.
                 try
@@ -171,7 +169,7 @@ namespace Text2GoServerLib.TextTransform.Sharing
                 }
             }
             // Once the source exists this stays true; only a missing source yields false.
-            return flag;
+            return true;
         }
 
         /// <summary>
