@@ -107,6 +107,10 @@ namespace Tests
             model.RemoveRange(new[] { 0, 2 });
             Assert.Equal(new[] { "bb" }, model.ToArray());
             Assert.Equal(2, removed.Count);
+            // Indices given in any order remove the items at those positions.
+            model.AddRange(new[] { "a", "ccc" });
+            model.RemoveRange(new[] { 2, 0 });
+            Assert.Equal(new[] { "bb" }, model.ToArray());
 
             // Among items that sort alike, the very item asked for is removed and found.
             var alike = new SortedListModel<string>();

@@ -269,7 +269,9 @@ namespace Text2GoLib.Models
         /// <param name="indices">The indices to remove</param>
         public virtual void RemoveRange(IEnumerable<int> indices)
         {
-            List<int> listOfIndices = GetIndicesAsList(indices);
+            // A sorted copy, whatever order the caller gives the indices in
+            List<int> listOfIndices = new List<int>(indices);
+            listOfIndices.Sort();
 
             // Get the items we'll be removing
             List<T> itemsToRemove = new List<T>(listOfIndices.Count);
