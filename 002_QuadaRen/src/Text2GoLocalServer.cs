@@ -7,6 +7,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Serialization.Formatters;
+using System.Security.Principal;
 using System.Windows.Forms;
 using System.Collections;
 
@@ -1136,6 +1137,8 @@ namespace QuadaRen
                     IDictionary props = new Hashtable();
                     props["name"] = "Text2GoServerLib";
                     props["portName"] = Guid.NewGuid().ToString();
+                    // Only this user's processes may connect and hand in objects to deserialise.
+                    props["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
 
                     IpcChannel channel = new IpcChannel(props, null, srvrSinkProvider);
                     ChannelServices.RegisterChannel(channel, false);

@@ -1,7 +1,8 @@
 /*
  * Publishes the speech server to its clients. The program creates it in its own
  * "Text2GoHttpServerDomain" AppDomain: it opens the IPC server channel on the fixed port name
- * PortName, with full deserialisation so that clients can hand in their event handlers, and
+ * PortName, with full deserialisation so that clients can hand in their event handlers, open to
+ * the current user's processes only, and
  * registers Text2GoServer there as the singleton "Text2GoServer.rem", which Text2GoLocalServer
  * reaches at ipc://Text2GoServer/Text2GoServer.rem. A client channel lets the server call those
  * handlers back.
@@ -11,6 +12,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Serialization.Formatters;
+using System.Security.Principal;
 
 namespace Text2GoServerLib
 {
@@ -26,6 +28,7 @@ namespace Text2GoServerLib
 			IDictionary props = new Hashtable();
 			props["name"] = "Text2GoServer";
 			props["portName"] = PortName;
+			props["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
 
 			IpcServerChannel channel = new IpcServerChannel(props, srvrSinkProvider);
 			ChannelServices.RegisterChannel(channel, false);
