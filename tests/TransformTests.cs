@@ -247,6 +247,22 @@ namespace Tests
             Assert.Contains(admin.TextCleanupRuleLibraries.TransformCollections.OfType<TextCleanupRules>().SelectMany(c => c.Entries), r => r.Id == rule.Id && r.Name == "Towel day");
             Assert.False(File.Exists(upload));
             Assert.Equal(1, Contributors.Load(shared).GetContributorById("unconfirmed_tester_1").PronEntryCount);
+
+            // The administrator's own change log: a changed system dictionary entry is kept beside
+            // an added one.
+            PronDictionary system = (PronDictionary)admin.PronDictionaryLibraries.AddNewCollection();
+            system.Name = "System";
+            system.Author = StringLib.SYSTEM;
+            system.Entries.Add(Entry(system, "Arthur", "Arther"));
+            admin.SaveTransformCollection(system);
+            PronEntryChangeLog log = new PronEntryChangeLog();
+            log.Entries.Add(new PronEntryChange(Entry(system, "Arthur", "Arther"), Entry(system, "Arthur", "Arfur")));
+            log.Entries.Add(new PronEntryChange(null, Entry(system, "Ford", "Forde")));
+            string logPath = Path.Combine(root, "admin.log");
+            using (StreamWriter writer = new StreamWriter(logPath))
+                new System.Xml.Serialization.XmlSerializer(typeof(PronEntryChangeLog)).Serialize(writer, log);
+            admin.PronunciationServer.MergeLocalContributions(logPath);
+            Assert.Equal("Arfur and Forde", admin.PerformTextCleanup(null, null, "Arthur and Ford", true));
         }
     }
 }

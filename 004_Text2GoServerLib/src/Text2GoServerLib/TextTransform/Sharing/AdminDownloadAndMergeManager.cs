@@ -284,6 +284,8 @@ namespace Text2GoServerLib.TextTransform.Sharing
                            floatingUserCollection.Entries.RemoveAt(i);
                            entryChange.NewEntry.ParentCollection = floatingUserCollection;
                            floatingUserCollection.Entries.Add(entryChange.NewEntry);
+                           // Saved now, as a refresh of any collection reloads them all from disk.
+                           pronLibrary.saveTransformCollection(floatingUserCollection, pronLibrary.GetTransformCollectionPathname(floatingUserCollection));
 
                            NewDictSource = true;   // This flags us to merge floating entries.
                            break;
